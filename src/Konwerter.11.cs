@@ -1,0 +1,6 @@
+namespace zensatia
+{
+    public partial class Konwerter
+    {
+    }
+}

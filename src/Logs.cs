@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace zensatia
+{
+    public static class Logs
+    {
+        public static readonly string Path = UstawieniaGlobalne.SciezkaLogow;
+
+        public static async Task Zapisz(IEnumerable<string> linie)
+        {
+            await Zapisz(linie, "logi");
+        }
+
+        private static async Task Zapisz(IEnumerable<string> linie, string nazwaPliku)
+        {
+            try
+            {
+                SprawdzFolderLogow();
+
+                var a = linie.ToArray();
+                await Task.Run(() => File.WriteAllLines(Path + @"\" + nazwaPliku + PobierzPrzedrostekNazwyPliku(), a));
+            }
+            catch (Exception)
+            {
+            }
+        }
+        public static void SprawdzFolderLogow()
+        {
+            if (!Directory.Exists(Path))
+                Directory.CreateDirectory(Path);
+        }
+
+        private static string PobierzPrzedrostekNazwyPliku()
+        {
+            var a = DateTime.Now;
+            return a.Year.ToString() + a.ToString("MM") + a.ToString("dd") + "_" + a.ToString("HH") + a.ToString("mm") + a.ToString("ss") + ".txt";
+        }
+    }
+}

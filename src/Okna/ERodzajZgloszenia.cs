@@ -1,0 +1,8 @@
+namespace zensatia.Okna
+{
+    public enum ERodzajZgloszenia
+    {
+        Blad = 0,
+        Sugestia = 1,
+    }
+}
