@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Runtime.Versioning;
 using System.Security.Policy;
-using WymaganiaZENRILOR;
 
 namespace zensatia
 {

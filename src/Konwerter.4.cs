@@ -3,7 +3,6 @@ using erpLinker_EDI_XML;
 using ZenleZa;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using Subiekt_GT_EDI;
 using System;
 using System.Linq;
 

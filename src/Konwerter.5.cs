@@ -1,11 +1,8 @@
 using System;
 using System.Windows.Forms;
 using System.Data.Odbc;
-using erpLinkerEDI_XML;
 using ZenleZa;
 using ADODB;
-using ApiNexoDodatki.Dane;
-using zensatia.DataObjects;
 
 namespace zensatia
 {

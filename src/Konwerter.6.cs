@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System;
 using System.Net.Mail;
-using AddressData = ApiNexoDodatki.AddressData;
 using MailKit.Net.Imap;
 using MailKit.Search;
 using MailKit;

@@ -8,7 +8,6 @@ using MailKit.Net.Smtp;
 using MimeKit;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using pl.edi.xml.impl;
 
 namespace zensatia
 {

@@ -36,7 +36,8 @@ namespace zensatia
         Blad,
         Ostrzezenie,
         Sukces,
-        Naglowek
+        Naglowek,
+        Zwykly
     }
 
     #endregion Enumy

@@ -1,4 +1,3 @@
-using zensatia.Zsynchronizuj_Autotekst;
 using System.Windows.Controls;
 
 namespace zensatia.Ustawienia
