@@ -1,10 +1,11 @@
 /*
  * Sends one HTML e-mail over SMTP with MailKit, with optional file attachments and an optional
  * second send to a copy address. Every call to SendMail reloads the server, login, port, sender
- * and SSL flag from the UI settings XML into static properties, then builds a multipart/mixed
- * message, connects, authenticates and sends. Errors from sending are collected, the connection is
- * closed, and only then is the error rethrown, so callers see a plain Exception carrying the
- * message text.
+ * and SSL flag from the active profile (or, in the older window, the UI settings XML) into static
+ * properties, then builds a multipart/mixed message, connects, authenticates and sends. Errors from
+ * sending are collected, the connection is closed, and only then is the error rethrown, so callers
+ * see a plain Exception carrying the message text (BladTimeoutSmtp when the server did not answer
+ * in time); a failed copy only sets OstatniBladKopii.
  */
 using MailKit.Net.Smtp;
 using MailKit.Security;
@@ -31,11 +32,29 @@ namespace zensatia
         private static bool SSL { get; set; }
 
         /// <summary>
-        /// Deserializes the whole UstawieniaUI file; a missing file or bad XML throws here, and
+        /// Błąd wysyłki kopii w ostatnim SendMail (null gdy kopia poszła albo jej nie było); wiadomość
+        /// do odbiorcy została wtedy wysłana.
+        /// </summary>
+        public static string OstatniBladKopii { get; private set; }
+
+        /// <summary>
+        /// Takes the active profile's account once UIManager has loaded its settings in this process,
+        /// else deserializes the whole UstawieniaUI file; a missing file or bad XML throws here, and
         /// SendMail wraps that in its own message.
         /// </summary>
         private static void LoadConfig()
         {
+            if (UI_UserSettings.UIManager.Wczytano)
+            {
+                UI_UserSettings.EmailSettings email = UI_UserSettings.UIManager.Ustawienia.Aktywny.Email ?? new UI_UserSettings.EmailSettings();
+                Serwer = email.MailSerwer;
+                Adres = email.MailAdres;
+                User = email.MailUzytkownik;
+                Pass = email.MailHaslo;
+                Port = email.MailPort;
+                SSL = email.MailSSL;
+                return;
+            }
             XmlSerializer xml = new XmlSerializer(typeof(UstawieniaUI));
             using (FileStream fs = new FileStream(UstawieniaGlobalne.SciezkaUstawienUI, FileMode.Open))
             {
@@ -53,6 +72,7 @@ namespace zensatia
         //email_copy_to - jeżeli zostanie podany email to w momencie wysyłki do klienta mail z załącznikiem plikiem zostanie przesłany również na wskazany adres
         public static void SendMail(string email, string topic, string body, List<string> files = null, string email_copy_to = null)
         {
+            OstatniBladKopii = null;
             //LoadConfig sprawdza czy ustawienia zostały dobrze wczytane
             try
             {
@@ -68,8 +88,8 @@ namespace zensatia
             try
             {
                 //Split sprawdza czy istnieje więcej odbiorców transmisji maila
-                string[] emails = email.Split(',');
-                if (emails.Length == 0)
+                List<string> emails = RozdzielAdresy(email);
+                if (emails.Count == 0)
                 {
                     throw new Exception("Nie wskazano żadnego maila odbiorcy");
                 }
@@ -127,6 +147,18 @@ namespace zensatia
                             };
                             attachment.Add(attach);
                         }
+                        // Plik logu (raport trybu wsadowego: "pełny log w załączniku")
+                        if (plik.ToLower().EndsWith(".txt"))
+                        {
+                            var attach = new MimePart("text", "plain")
+                            {
+                                Content = new MimeContent(File.OpenRead(plik), ContentEncoding.Default),
+                                ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
+                                ContentTransferEncoding = ContentEncoding.Base64,
+                                FileName = System.IO.Path.GetFileName(plik)
+                            };
+                            attachment.Add(attach);
+                        }
                         if (plik.ToLower().EndsWith(".xml"))
                         {
                             var attach = new MimePart("application/xml", "xml")
@@ -155,6 +187,7 @@ namespace zensatia
                 // Holds the text of a failure in the authenticate and send block, so the client
                 // can disconnect before the error is rethrown.
                 string wiadomoscZwroconaBlad = "";
+                Exception bladTimeout = null;
                 using (SmtpClient client = new SmtpClient())
                 {
                     // With SSL off, MailKit's boolean Connect overload may still upgrade through
@@ -187,21 +220,24 @@ namespace zensatia
                                 // attachments.
                                 MimeMessage message2 = message;
                                 message2.To.Clear();
-                                message2.To.Add(new MailboxAddress(email_copy_to.Replace(" ", ""), email_copy_to.Replace(" ", "")));
+                                foreach (string adresKopii in RozdzielAdresy(email_copy_to))
+                                    message2.To.Add(new MailboxAddress(adresKopii, adresKopii));
                                 client.Send(message2);
                             }
 
                         }
                         catch (Exception ex2)
                         {
-                            // The main mail has already gone at this point; this error is caught
-                            // by the handler below and rethrown after disconnect with this prefix.
-                            throw new Exception("Błąd podczas wysyłki kopii maila: " + ex2.Message);
+                            // The main mail has already gone at this point; the copy's error does
+                            // not fail the send, it is kept in OstatniBladKopii for the caller.
+                            OstatniBladKopii = "Błąd podczas wysyłki kopii maila: " + ex2.Message;
                         }
                     }
                     catch (Exception ex)
                     {
                         wiadomoscZwroconaBlad = ex.Message;
+                        if (CzyTimeout(ex))
+                            bladTimeout = ex;
                     }
 
                     try
@@ -215,6 +251,8 @@ namespace zensatia
                     }
 
                     //jeżeli występuje błąd to by nie zamykało to wysłanie maila
+                    if (bladTimeout != null)
+                        throw new BladTimeoutSmtp("Serwer poczty nie odpowiedział w ciągu " + client.Timeout / 1000 + " s: " + wiadomoscZwroconaBlad, bladTimeout);
                     if (!string.IsNullOrWhiteSpace(wiadomoscZwroconaBlad))
                     {
                         throw new Exception(wiadomoscZwroconaBlad);
@@ -226,8 +264,39 @@ namespace zensatia
             {
                 // Every failure reaches the caller as an exception; the method returns normally
                 // only after the main send, and the copy send if one was asked for, succeeded.
+                if (!(ex is BladTimeoutSmtp) && CzyTimeout(ex))
+                    throw new BladTimeoutSmtp("Serwer poczty nie odpowiedział w wyznaczonym czasie: " + ex.Message, ex);
                 throw ex;
             }
+        }
+
+        /// <summary>
+        /// Rozdziela pole z adresami (przecinek albo średnik) na listę adresów bez spacji, z pominięciem pustych.
+        /// </summary>
+        public static List<string> RozdzielAdresy(string adresy)
+        {
+            List<string> lista = new List<string>();
+            foreach (string adres in (adresy ?? "").Split(',', ';'))
+            {
+                if (!string.IsNullOrWhiteSpace(adres))
+                    lista.Add(adres.Replace(" ", ""));
+            }
+            return lista;
+        }
+
+        // Czy błąd (lub jego przyczyna) to brak odpowiedzi serwera w czasie
+        private static bool CzyTimeout(Exception ex)
+        {
+            for (Exception e = ex; e != null; e = e.InnerException)
+            {
+                if (e is TimeoutException)
+                    return true;
+                // Upływ ReadTimeout gniazda: TimedOut (Windows) albo WouldBlock (Mono)
+                if (e is System.Net.Sockets.SocketException && (((System.Net.Sockets.SocketException)e).SocketErrorCode == System.Net.Sockets.SocketError.TimedOut
+                    || ((System.Net.Sockets.SocketException)e).SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock))
+                    return true;
+            }
+            return false;
         }
     }
 }

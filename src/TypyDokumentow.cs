@@ -45,6 +45,7 @@ namespace zensatia {
         public static readonly TypyDokumentow FZk = new TypyDokumentow(ETypDokumentu_HandloMag.FZk, "(FZk) Korekta Faktury Zakupu", 5, EKhNaDokumencie.Sprzedajacy);
         public static readonly TypyDokumentow RR = new TypyDokumentow(ETypDokumentu_HandloMag.RR, "(RR) Faktura RR", 1, EKhNaDokumencie.Sprzedajacy);
         public static readonly TypyDokumentow ZD = new TypyDokumentow(ETypDokumentu_HandloMag.ZD, "(ZD) Zlecenie Dostawy", 15, EKhNaDokumencie.Sprzedajacy);
+        public static readonly TypyDokumentow ZW = new TypyDokumentow(ETypDokumentu_HandloMag.ZW, "(ZW) Zwrot ze sprzedaży detalicznej", 14, EKhNaDokumencie.Kupujacy);
 
 
         // Metody
@@ -65,6 +66,8 @@ namespace zensatia {
             r.Add(PW);
             r.Add(RW);
             r.Add(MM);
+            r.Add(FSk);
+            r.Add(ZW);
 
             return r;
         }

@@ -26,7 +26,7 @@ namespace zensatia
     {
 		private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
 		{
-			this.Zatrzymano = false;
+			Zatrzymano = false;
 			this.dokIds = new List<int>();
 			this.backgroundWorker1.ReportProgress(0, new WiadomoscLoga("=== Rozpoczeto ===", ERodzajInfo.Naglowek));
 			List<int> list;
@@ -53,7 +53,7 @@ namespace zensatia
 				return;
 			}
 			Zapisywacz zap = new Zapisywacz(this.backgroundWorker1, this.uiSettings);
-			Konwerter kon = new Konwerter(this.demo, this.backgroundWorker1, this.uiSettings, this.subConn, this.sub.KontrahenciManager, this.sub.SuDokumentyManager, this.sub.TowaryManager, this.getDanePodmiotu());
+			Konwerter kon = new Konwerter(this.demo, this.backgroundWorker1, this.uiSettings, subConn, this.sub.KontrahenciManager, this.sub.SuDokumentyManager, this.sub.TowaryManager, this.getDanePodmiotu());
 			string polenazwa = "A_DataWysylki";
 			int w = 0;
 			for (int i = 0; i < this.dokIds.Count; i++)

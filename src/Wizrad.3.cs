@@ -18,7 +18,7 @@ namespace zensatia
     {
         private void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            this.statusLabel.Text = this.opisPrac;
+            this.statusLabel.Text = opisPrac;
             if (e.ProgressPercentage >= 0 && e.ProgressPercentage <= 100)
             {
                 this.progressBar1.Value = e.ProgressPercentage;
@@ -37,7 +37,7 @@ namespace zensatia
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.ZmienStanUI(true);
-            if (this.Zatrzymano == true)
+            if (Zatrzymano == true)
             {
                 this.DodajLog(new WiadomoscLoga("Operację zatrzymano", ERodzajInfo.Ostrzezenie), false);
             }
@@ -553,7 +553,7 @@ namespace zensatia
             ADODB.Recordset rsDokIds = new ADODB.Recordset();
             rsDokIds.CursorLocation = ADODB.CursorLocationEnum.adUseClient;
 
-            rsDokIds.Open(sqlDokIds, this.subConn, ADODB.CursorTypeEnum.adOpenForwardOnly, ADODB.LockTypeEnum.adLockReadOnly, -1);
+            rsDokIds.Open(sqlDokIds, subConn, ADODB.CursorTypeEnum.adOpenForwardOnly, ADODB.LockTypeEnum.adLockReadOnly, -1);
             while (rsDokIds.EOF == false)
             {
                 dokIds.Add((int)rsDokIds.Fields["dok_Id"].Value);

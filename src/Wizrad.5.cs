@@ -160,7 +160,7 @@ namespace zensatia
 
                         UI_ZapiszUstawienia();
 
-                        MessageBox.Show("Aby skorzystać z tej funkcji należy posiadać którekolwiek rozszerzenie InsERT: niebieski/czerwony/zielony PLUS.\n\nNastępnie konieczne jest dodanie pola własnego o nazwie \"A_DataEksportu\", typu \"Data\" do eksportowanego typu dokumentu (czyli np. Faktura sprzedaży, Zamówienie od klienta itd.).", "Musisz dokupić rozszerzenie InsERT PLUS", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        MessageBox.Show("Aby skorzystać z tej funkcji należy posiadać którekolwiek rozszerzenie InsERT: niebieski/czerwony/zielony PLUS.\n\nNastępnie konieczne jest dodanie pola własnego o nazwie \"A_DataWysylki\", typu \"Data\" do eksportowanego typu dokumentu (czyli np. Faktura sprzedaży, Zamówienie od klienta itd.).", "Musisz dokupić rozszerzenie InsERT PLUS", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
                 }
             }

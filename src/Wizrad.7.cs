@@ -231,6 +231,9 @@ namespace zensatia
 
 		public string Nazwa { get; set; }
 
+		// Pozycja „(wszystkie)” listy kategorii (ZapytaniaSqlService.Pobierzkategorie)
+		public bool CzyWszystkie => ID == -2;
+
 		public KategoriaDokumentu()
 		{
 			// An ID of -1 marks that no category is chosen.

@@ -321,7 +321,7 @@ namespace zensatia
 					}
 					else
 					{
-						DodajLog(new WiadomoscLoga("Nie wybrano żadnego typu dokumentu do wysyłki", ERodzajInfo.Blad), writeToFile: false);
+						DodajLog(new WiadomoscLoga("Nie wybrano żadnego typu dokumentu do wysyłki", ERodzajInfo.Blad), zapiszOdRazuPlik: false);
 					}
 				}
 				if (flag)
@@ -381,7 +381,7 @@ namespace zensatia
 				}
 				else
 				{
-					DodajLog(new WiadomoscLoga("Błąd: " + ex2.Message, ERodzajInfo.Blad), writeToFile: false);
+					DodajLog(new WiadomoscLoga("Błąd: " + ex2.Message, ERodzajInfo.Blad), zapiszOdRazuPlik: false);
 				}
 			}
 		}
@@ -407,7 +407,7 @@ namespace zensatia
 					}
 					else
 					{
-						DodajLog(new WiadomoscLoga("Nie wybrano żadnego typu dokumentu do wysyłki", ERodzajInfo.Blad), writeToFile: true);
+						DodajLog(new WiadomoscLoga("Nie wybrano żadnego typu dokumentu do wysyłki", ERodzajInfo.Blad), zapiszOdRazuPlik: true);
 					}
 				}
 				if (uiSettings.EksportujMagazyny.Count == 0)
@@ -419,14 +419,14 @@ namespace zensatia
 					}
 					else
 					{
-						DodajLog(new WiadomoscLoga("Nie wybrano żadnego magazynu z którego mają być wysyłane dokumenty", ERodzajInfo.Blad), writeToFile: true);
+						DodajLog(new WiadomoscLoga("Nie wybrano żadnego magazynu z którego mają być wysyłane dokumenty", ERodzajInfo.Blad), zapiszOdRazuPlik: true);
 					}
 				}
 				if (flag)
 				{
 					listViewLogi.Items.Clear();
 					subConn = sub.Baza.Polaczenie;
-					DodajLog(new WiadomoscLoga("Sprawdzanie statusu licencji", ERodzajInfo.Sukces), writeToFile: true);
+					DodajLog(new WiadomoscLoga("Sprawdzanie statusu licencji", ERodzajInfo.Sukces), zapiszOdRazuPlik: true);
 					if (!UstawieniaGlobalne.CzyWaznaLicencja(nip))
 					{
 						demo = true;
@@ -437,7 +437,7 @@ namespace zensatia
 						}
 						else
 						{
-							DodajLog(new WiadomoscLoga("Błąd pobierania licencji. Program przechodzi w tryb demonstracyjny.", ERodzajInfo.Blad), writeToFile: true);
+							DodajLog(new WiadomoscLoga("Błąd pobierania licencji. Program przechodzi w tryb demonstracyjny.", ERodzajInfo.Blad), zapiszOdRazuPlik: true);
 						}
 					}
 					else
@@ -446,7 +446,7 @@ namespace zensatia
 						linkLabelKup.Visible = false;
 					}
 					idDokWybranychRecznie = new List<int>();
-					ZmienStanUI(wlaczone: false);
+					ZmienStanUI(stan: false);
 					backgroundWorker1.RunWorkerAsync();
 				}
 			}
@@ -458,7 +458,7 @@ namespace zensatia
 				}
 				else
 				{
-					DodajLog(new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo.Blad), writeToFile: true);
+					DodajLog(new WiadomoscLoga("Błąd: " + ex.Message, ERodzajInfo.Blad), zapiszOdRazuPlik: true);
 				}
 			}
 		}

@@ -28,7 +28,8 @@ namespace zensatia
         FZk = 13,
         RR = 14,
         ZD = 15,
-        FP = 16
+        FP = 16,
+        ZW = 17
     }
 
     public enum ERodzajInfo

@@ -60,7 +60,7 @@ namespace zensatia.Serwis
 
             _plikLog = new PlikLog(UstawieniaGlobalne.SciezkaLogow, PrefiksLogu(_nazwaProfilu));
             _log = new ZlozonyLog(_plikLog, _bufor);
-            _powiadomienia = new CichePowiadomienia(_log, pisacDoLogu: true);
+            _powiadomienia = new CichePowiadomienia(_log);
         }
 
         public static readonly string[] PrzelacznikiOkienkowe = { "-hidden", "-tray" };
@@ -206,7 +206,7 @@ namespace zensatia.Serwis
             {
                 Exception bladStartu = null;
                 bool wygral;
-                try { SferaService.Uruchom(wczytajProceduresWBazie: false, polaczenie: _profil.MSSQL_Adres, podmiotGT: _profil.ERP_Podmiot, iNTEGRATEDsecurity: _profil.MSSQL_Autentykacja, uSERsecurityID: _profil.MSSQL_User, passThrough: _profil.MSSQL_Password, uSERsecurityOfficeID: _profil.ERP_Operator, uSERsecurityOfficePassword: _profil.ERP_Haslo); }
+                try { SferaService.Uruchom(false, _profil.MSSQL_Adres, _profil.ERP_Podmiot, _profil.MSSQL_Autentykacja, _profil.MSSQL_User, _profil.MSSQL_Password, _profil.ERP_Operator, _profil.ERP_Haslo); }
                 catch (Exception ex) { bladStartu = ex; }
                 finally { wygral = Interlocked.CompareExchange(ref _stanStartuSfery, STAN_START_ZAKONCZONY, STAN_START_TRWA) == STAN_START_TRWA; _startSferyWrocil = true; }
 
@@ -378,7 +378,7 @@ namespace zensatia.Serwis
         {
             try
             {
-                ZapytaniaSqlService.PobierzMagazyny(fullRefresh: false);
+                ZapytaniaSqlService.PobierzMagazyny(false);
                 ZapytaniaSqlService.Pobierzkategorie();
             }
             catch (Exception ex)
@@ -408,7 +408,7 @@ namespace zensatia.Serwis
             try
             {
                 _log.Loguj("Rozpoczynanie wysyłki dokumentów...");
-                if (!EksportService.Uruchom())
+                if (!EksportService.Uruchom(true))
                 {
                     if (EksportService.PrzerwanoBlokada)
                     {

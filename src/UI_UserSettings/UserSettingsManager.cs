@@ -52,6 +52,8 @@ namespace zensatia.UI_UserSettings
         // Diagnostyka wczytywania.
         public static string OstatnieOstrzezenieWczytania { get; private set; }
         public static bool PierwszeUruchomienie { get; private set; }
+        // Czy plik ustawień został w tym procesie wczytany (MailSender bierze wtedy konto z profilu).
+        public static bool Wczytano { get; private set; }
 
         // Ponowienie odczytu przy chwilowym zajęciu pliku + przywrócenie z .bak.
         // Przy braku pliku odczyt jest ponawiany, a potem plik jest przywracany
@@ -114,6 +116,7 @@ namespace zensatia.UI_UserSettings
                 }
                 catch (IOException) when (i < 10) { System.Threading.Thread.Sleep(150); }
             }
+            Wczytano = true;
         }
 
         private static void Loguj(string wiadomosc, ERodzajInfo rodzaj = ERodzajInfo.Blad)

@@ -27,7 +27,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(102)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object TowarId
+        dynamic TowarId
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(102)]
@@ -49,7 +49,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(104)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object TowarSymbol
+        dynamic TowarSymbol
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(104)]
@@ -60,7 +60,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(106)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object TowarNazwa
+        dynamic TowarNazwa
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(106)]
@@ -71,7 +71,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(107)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object TowarPKWiU
+        dynamic TowarPKWiU
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(107)]
@@ -93,7 +93,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(110)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object IloscJm
+        dynamic IloscJm
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(110)]
@@ -109,7 +109,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(111)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object Jm
+        dynamic Jm
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(111)]
@@ -125,7 +125,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(113)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object CenaNettoPrzedRabatem
+        dynamic CenaNettoPrzedRabatem
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(113)]
@@ -141,7 +141,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(114)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object CenaBruttoPrzedRabatem
+        dynamic CenaBruttoPrzedRabatem
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(114)]
@@ -157,7 +157,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(115)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object RabatProcent
+        dynamic RabatProcent
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(115)]
@@ -173,7 +173,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(116)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object VatProcent
+        dynamic VatProcent
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(116)]
@@ -184,7 +184,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(117)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object VatId
+        dynamic VatId
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(117)]
@@ -200,7 +200,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(118)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object CenaNettoPoRabacie
+        dynamic CenaNettoPoRabacie
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(118)]
@@ -216,7 +216,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(119)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object CenaBruttoPoRabacie
+        dynamic CenaBruttoPoRabacie
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(119)]
@@ -232,7 +232,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(121)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object WartoscNettoPrzedRabatem
+        dynamic WartoscNettoPrzedRabatem
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(121)]
@@ -248,7 +248,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(122)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object WartoscBruttoPrzedRabatem
+        dynamic WartoscBruttoPrzedRabatem
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(122)]
@@ -264,7 +264,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(123)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object WartoscNettoPoRabacie
+        dynamic WartoscNettoPoRabacie
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(123)]
@@ -280,7 +280,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(125)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object WartoscBruttoPoRabacie
+        dynamic WartoscBruttoPoRabacie
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(125)]
@@ -296,7 +296,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(126)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object Opis
+        dynamic Opis
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(126)]
@@ -312,7 +312,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(131)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object KodDostawy
+        dynamic KodDostawy
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(131)]
@@ -328,7 +328,7 @@ namespace ZenleZa
         /// <returns>Variant</returns>
         [System.Runtime.InteropServices.DispIdAttribute(153)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
-        object TowarKodCN
+        dynamic TowarKodCN
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(153)]
@@ -348,7 +348,7 @@ namespace ZenleZa
         
         [System.Runtime.CompilerServices.IndexerNameAttribute("Element")]
         [System.Runtime.InteropServices.DispIdAttribute(0)]
-        object this[[System.Runtime.InteropServices.InAttribute()] int idx]
+        dynamic this[[System.Runtime.InteropServices.InAttribute()] int idx]
         {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             [System.Runtime.InteropServices.DispIdAttribute(0)]

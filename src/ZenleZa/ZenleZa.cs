@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 public interface SuDokument : _Obiekt
 {
     [DispId(0)]
-    object Identyfikator { [return: MarshalAs(UnmanagedType.Struct)] [DispId(0), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic Identyfikator { [return: MarshalAs(UnmanagedType.Struct)] [DispId(0), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(61435), MethodImpl(MethodImplOptions.InternalCall)]
     void Zamknij();
@@ -19,7 +19,7 @@ public interface SuDokument : _Obiekt
     SuPozycje Pozycje { [return: MarshalAs(UnmanagedType.Interface)] [DispId(101), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(103)]
-    object Numer
+    dynamic Numer
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(103), MethodImpl(MethodImplOptions.InternalCall)]
@@ -31,10 +31,10 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(105)]
-    object NumerPelny { [return: MarshalAs(UnmanagedType.Struct)] [DispId(105), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic NumerPelny { [return: MarshalAs(UnmanagedType.Struct)] [DispId(105), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(106)]
-    object NumerOryginalny
+    dynamic NumerOryginalny
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(106), MethodImpl(MethodImplOptions.InternalCall)]
@@ -46,7 +46,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(108)]
-    object DoDokumentuNumerPelny
+    dynamic DoDokumentuNumerPelny
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(108), MethodImpl(MethodImplOptions.InternalCall)]
@@ -58,7 +58,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(111)]
-    object DataWystawienia
+    dynamic DataWystawienia
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(111), MethodImpl(MethodImplOptions.InternalCall)]
@@ -70,7 +70,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(113)]
-    object DataMagazynowa
+    dynamic DataMagazynowa
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(113), MethodImpl(MethodImplOptions.InternalCall)]
@@ -82,7 +82,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(117)]
-    object KontrahentId
+    dynamic KontrahentId
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(117), MethodImpl(MethodImplOptions.InternalCall)]
@@ -94,7 +94,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(119)]
-    object LiczonyOdCenNetto
+    dynamic LiczonyOdCenNetto
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(119), MethodImpl(MethodImplOptions.InternalCall)]
@@ -106,7 +106,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(121)]
-    object WalutaSymbol
+    dynamic WalutaSymbol
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(121), MethodImpl(MethodImplOptions.InternalCall)]
@@ -118,7 +118,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(122)]
-    object WalutaKurs
+    dynamic WalutaKurs
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(122), MethodImpl(MethodImplOptions.InternalCall)]
@@ -130,7 +130,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(127)]
-    object PlatnoscGotowkaKwota
+    dynamic PlatnoscGotowkaKwota
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(127), MethodImpl(MethodImplOptions.InternalCall)]
@@ -142,7 +142,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(129)]
-    object PlatnoscKartaId
+    dynamic PlatnoscKartaId
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(129), MethodImpl(MethodImplOptions.InternalCall)]
@@ -154,7 +154,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(130)]
-    object PlatnoscKartaKwota
+    dynamic PlatnoscKartaKwota
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(130), MethodImpl(MethodImplOptions.InternalCall)]
@@ -166,7 +166,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(131)]
-    object PlatnoscRatyId
+    dynamic PlatnoscRatyId
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(131), MethodImpl(MethodImplOptions.InternalCall)]
@@ -178,7 +178,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(132)]
-    object PlatnoscRatyKwota
+    dynamic PlatnoscRatyKwota
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(132), MethodImpl(MethodImplOptions.InternalCall)]
@@ -190,7 +190,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(133)]
-    object PlatnoscKredytId
+    dynamic PlatnoscKredytId
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(133), MethodImpl(MethodImplOptions.InternalCall)]
@@ -202,7 +202,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(134)]
-    object PlatnoscKredytTermin
+    dynamic PlatnoscKredytTermin
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(134), MethodImpl(MethodImplOptions.InternalCall)]
@@ -214,7 +214,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(135)]
-    object PlatnoscKredytKwota
+    dynamic PlatnoscKredytKwota
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(135), MethodImpl(MethodImplOptions.InternalCall)]
@@ -226,10 +226,10 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(136)]
-    object KwotaDoZaplaty { [return: MarshalAs(UnmanagedType.Struct)] [DispId(136), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic KwotaDoZaplaty { [return: MarshalAs(UnmanagedType.Struct)] [DispId(136), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(140)]
-    object KategoriaId
+    dynamic KategoriaId
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(140), MethodImpl(MethodImplOptions.InternalCall)]
@@ -241,7 +241,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(142)]
-    object Podtytul
+    dynamic Podtytul
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(142), MethodImpl(MethodImplOptions.InternalCall)]
@@ -253,7 +253,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(143)]
-    object Uwagi
+    dynamic Uwagi
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(143), MethodImpl(MethodImplOptions.InternalCall)]
@@ -265,16 +265,16 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(144)]
-    object WartoscBrutto { [return: MarshalAs(UnmanagedType.Struct)] [DispId(144), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic WartoscBrutto { [return: MarshalAs(UnmanagedType.Struct)] [DispId(144), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(145)]
-    object WartoscVat { [return: MarshalAs(UnmanagedType.Struct)] [DispId(145), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic WartoscVat { [return: MarshalAs(UnmanagedType.Struct)] [DispId(145), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(146)]
-    object WartoscNetto { [return: MarshalAs(UnmanagedType.Struct)] [DispId(146), MethodImpl(MethodImplOptions.InternalCall)] get; }
+    dynamic WartoscNetto { [return: MarshalAs(UnmanagedType.Struct)] [DispId(146), MethodImpl(MethodImplOptions.InternalCall)] get; }
 
     [DispId(154)]
-    object TransakcjaRodzajOperacjiVat
+    dynamic TransakcjaRodzajOperacjiVat
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(154), MethodImpl(MethodImplOptions.InternalCall)]
@@ -286,7 +286,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(155)]
-    object TransakcjaKod
+    dynamic TransakcjaKod
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(155), MethodImpl(MethodImplOptions.InternalCall)]
@@ -317,7 +317,7 @@ public interface SuDokument : _Obiekt
     void DrukujDoPliku([In][MarshalAs(UnmanagedType.BStr)] string bstrPlik, [In] TypPlikuEnum eVal);
 
     [DispId(182)]
-    object PlatnoscPrzelewKwota
+    dynamic PlatnoscPrzelewKwota
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(182), MethodImpl(MethodImplOptions.InternalCall)]
@@ -332,7 +332,7 @@ public interface SuDokument : _Obiekt
     void DrukujDoPlikuWgWzorca([In] int lWzorzec, [In][MarshalAs(UnmanagedType.BStr)] string bstrPlik, [In] TypPlikuEnum eVal);
 
     [DispId(223)]
-    object DataZakonczeniaDostawy
+    dynamic DataZakonczeniaDostawy
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(223), MethodImpl(MethodImplOptions.InternalCall)]
@@ -354,7 +354,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(226)]
-    object DataSprzedazy
+    dynamic DataSprzedazy
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(226), MethodImpl(MethodImplOptions.InternalCall)]
@@ -376,7 +376,7 @@ public interface SuDokument : _Obiekt
     }
 
     [DispId(272)]
-    object PodzielonaPlatnosc
+    dynamic PodzielonaPlatnosc
     {
         [return: MarshalAs(UnmanagedType.Struct)]
         [DispId(272), MethodImpl(MethodImplOptions.InternalCall)]
@@ -445,5 +445,5 @@ public interface SuDokumentyManager : _GTA
 
     [DispId(61437), MethodImpl(MethodImplOptions.InternalCall)]
     [return: MarshalAs(UnmanagedType.IDispatch)]
-    object Wczytaj([In][MarshalAs(UnmanagedType.Struct)] object Id);
+    dynamic Wczytaj([In][MarshalAs(UnmanagedType.Struct)] object Id);
 }

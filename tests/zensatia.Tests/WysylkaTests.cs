@@ -1,0 +1,169 @@
+// Wysyłka dokumentu (Konwerter → Zapisywacz → MailSender) i tryb wsadowy do bramki licencji.
+// Folder ustawień programu kieruje do katalogu tymczasowego inicjalizator modułu (StartTests.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using Microsoft.Data.Sqlite;
+using MimeKit;
+using OfficeOpenXml;
+using Xunit;
+using zenrilor.PreEncjeERP;
+using zensatia.Serwis;
+using zensatia.UI_UserSettings;
+
+namespace zensatia.Tests
+{
+    [Collection("Sfera")]
+    public class WysylkaTests
+    {
+        static readonly string Katalog = Path.Combine(Path.GetTempPath(), "zensatia_wysylka_" + Guid.NewGuid().ToString("N"));
+
+        // Podmiot zaślepki Sfery: firma, kontrahent z e-mailem, towar i jedna FS z dzisiaj.
+        static string UtworzPodmiot(string nazwa)
+        {
+            Directory.CreateDirectory(Katalog);
+            Environment.SetEnvironmentVariable("ZENSATIA_FOLDER_BAZ", Katalog);
+            using (var c = new SqliteConnection("Data Source=" + ZenleZa.Podmiot.Utworz(nazwa) + ";Pooling=False"))
+            {
+                c.Open();
+                var cmd = c.CreateCommand();
+                cmd.CommandText = @"
+INSERT INTO pd_Uzytkownik VALUES (1, 'Szef', 'Jan', 'Nowak', $haslo);
+INSERT INTO sl_Panstwo VALUES (1, 'Polska', 'PL', 1);
+INSERT INTO sl_Magazyn VALUES (1, 'MAG', 'Główny', 1);
+INSERT INTO sl_StawkaVAT VALUES (1, 'Podstawowa', 23, '23', 1);
+INSERT INTO adr__Ewid (adr_Id, adr_IdObiektu, adr_TypAdresu, adr_Nazwa, adr_NazwaPelna, adr_Ulica, adr_NrDomu, adr_Kod, adr_Miejscowosc, adr_IdPanstwo, adr_NIP)
+  VALUES (1, NULL, 8, 'Firma', 'Firma Testowa Sp. z o.o.', 'Prosta', '1', '00-001', 'Warszawa', 1, '1234563218'),
+         (2, 1, 1, 'Odbiorca', 'Odbiorca S.A.', 'Długa', '5', '30-001', 'Kraków', 1, '9876543210');
+INSERT INTO kh__Kontrahent (kh_Id, kh_Symbol, kh_EMail) VALUES (1, 'ODB', 'klient@odbiorca.test');
+INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_PodstKodKresk, tw_JednMiary, tw_IdVatSp) VALUES (1, 'TW1', 'Towar testowy', '5901234123457', 'szt.', 1);
+INSERT INTO dok__Dokument (dok_Id, dok_Typ, dok_NrPelny, dok_Nr, dok_MagId, dok_PlatnikId, dok_DataWyst, dok_DataMag, dok_Uwagi, dok_WartNetto, dok_WartVat, dok_WartBrutto, dok_KwDoZaplaty, dok_Waluta, dok_PlatPrzelew)
+  VALUES (1, 2, 'FS 7/2026', 7, 1, 1, $dzis, $dzis, 'Uwagi testowe', 100, 23, 123, 123, 'PLN', 123);
+INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_VatId, ob_VatProcent, ob_CenaNetto, ob_CenaBrutto, ob_WartNetto, ob_WartBrutto, ob_WartNettoPrzedRabatem, ob_WartBruttoPrzedRabatem)
+  VALUES (1, 1, 1, 1, 2, 'szt.', 1, 23, 50, 61.5, 100, 123, 100, 123);";
+                cmd.Parameters.AddWithValue("$haslo", new ZenleZa.Dodatki().Szyfruj("tajne"));
+                cmd.Parameters.AddWithValue("$dzis", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                cmd.ExecuteNonQuery();
+            }
+            return nazwa;
+        }
+
+        // Typy Sfery są osadzonymi typami COM programu: test sięga do nich przez refleksję.
+        static object Wolaj(object o, string typ, string czlonek, params object[] arg)
+        {
+            Type t = typ == null ? o.GetType() : typeof(Konwerter).Assembly.GetType("ZenleZa." + typ);
+            var wlasciwosc = t.GetProperty(czlonek);
+            return wlasciwosc != null ? wlasciwosc.GetValue(o) : t.GetMethod(czlonek).Invoke(o, arg);
+        }
+
+        // Konto pocztowe profilu wskazuje serwer SMTP testu.
+        static void UstawKonto(Profil p, SmtpTestowy smtp)
+        {
+            p.Email.MailSerwer = "localhost";
+            p.Email.MailPort = smtp.Port;
+            p.Email.MailSSL = false;
+            p.Email.MailAdres = "faktury@firma.test";
+            p.Email.MailUzytkownik = "faktury@firma.test";
+            p.Email.MailHaslo = "haslo";
+        }
+
+        [Fact]
+        public void JedenDokumentIdzieJednymMailemZZalacznikami()
+        {
+            using (var smtp = new SmtpTestowy())
+            {
+                UIManager.Wczytaj();
+                UstawKonto(UIManager.Ustawienia.Aktywny, smtp);
+                EksportService.WczytajUstawienia();
+
+                var gt = new ZenleZa.GT { Baza = UtworzPodmiot("wysylka_" + Guid.NewGuid().ToString("N")), Operator = "Szef", OperatorHaslo = new ZenleZa.Dodatki().Szyfruj("tajne") };
+                object sub = gt.Uruchom(0, 2);
+                var konwerter = (Konwerter)Activator.CreateInstance(typeof(Konwerter), true, null, new UstawieniaUI(), Wolaj(Wolaj(sub, "Subiekt", "Baza"), "Baza", "Polaczenie"),
+                    Wolaj(sub, "Subiekt", "KontrahenciManager"), Wolaj(sub, "Subiekt", "SuDokumentyManager"), Wolaj(sub, "Subiekt", "TowaryManager"), new erpLinker_EDI_XML.AddressData());
+                var zapisywacz = new Zapisywacz(null, new UstawieniaUI());
+                object sd = Wolaj(Wolaj(sub, "Subiekt", "SuDokumentyManager"), "SuDokumentyManager", "Wczytaj", 1);
+                string numer = (string)Wolaj(sd, "SuDokument", "NumerPelny");
+
+                var dok = (PreDokument)Wolaj(konwerter, null, "Pobierz_Jeden_PreDokumentXML", sd);
+                var pliki = new List<string>
+                {
+                    zapisywacz.Zapisz_Dysk_PojedynczyExcel(((KonwerterResult)Wolaj(konwerter, null, "Pobierz_Jeden_Excel", sd)).Excel, numer),
+                    zapisywacz.Zapisz_Dysk_PreDocument(dok),
+                    zapisywacz.Zapisz_Dysk_PojdynczyPdf_Path(numer)
+                };
+                typeof(SferaService).GetMethod("DrukujPdf").Invoke(null, new[] { sd, null, pliki[2] });
+                MailSender.SendMail(dok.Klient.Email, EksportService.GenerujTopic(dok), EksportService.GenerujBody(dok), pliki);
+                Wolaj(sub, "Subiekt", "Zakoncz");
+                pliki.ForEach(File.Delete);
+
+                var w = Assert.Single(smtp.Wiadomosci);
+                Assert.Equal(new[] { "klient@odbiorca.test" }, w.Adresaci);
+                var mail = MimeMessage.Load(new MemoryStream(w.Dane));
+                Assert.Contains("FS 7/2026", mail.Subject);
+                Assert.Contains("FS 7/2026", mail.HtmlBody);
+                Assert.Contains("Odbiorca", mail.HtmlBody);
+                Assert.DoesNotContain("<<", mail.HtmlBody);
+
+                var zal = mail.Attachments.OfType<MimePart>().ToDictionary(a => a.FileName, a => { var m = new MemoryStream(); a.Content.DecodeTo(m); m.Position = 0; return m; });
+                Assert.Equal(new[] { "FS 7_2026.pdf", "FS 7_2026.xlsx", "FS 7_2026.xml" }, zal.Keys.OrderBy(x => x));
+                Assert.StartsWith("%PDF", new StreamReader(zal["FS 7_2026.pdf"]).ReadLine());
+                var xml = (PreDokument)new XmlSerializer(typeof(PreDokument)).Deserialize(zal["FS 7_2026.xml"]);
+                Assert.Equal("FS 7/2026", xml.NumerPelny);
+                Assert.Equal("klient@odbiorca.test", xml.Klient.Email);
+                using (var excel = new ExcelPackage(zal["FS 7_2026.xlsx"]))
+                {
+                    var arkusz = excel.Workbook.Worksheets[1];
+                    Assert.Contains(arkusz.Cells[arkusz.Dimension.Address], k => "FS 7/2026".Equals(k.Value));
+                    Assert.Contains(arkusz.Cells[arkusz.Dimension.Address], k => "TW1".Equals(k.Value));
+                }
+            }
+        }
+
+        [Fact]
+        public void NieudanaKopiaNiePrzerywaWysylki()
+        {
+            using (var smtp = new SmtpTestowy())
+            {
+                UIManager.Wczytaj();
+                UstawKonto(UIManager.Ustawienia.Aktywny, smtp);
+
+                MailSender.SendMail("klient@odbiorca.test", "Temat", "<p>Treść</p>", null, "odrzuc@firma.test");
+
+                Assert.Equal(new[] { "klient@odbiorca.test" }, Assert.Single(smtp.Wiadomosci).Adresaci);
+                Assert.Contains("adres odrzucony", MailSender.OstatniBladKopii);
+            }
+        }
+
+        [Fact]
+        public async Task TrybWsadowyKonczySieNaBramceLicencjiIRaportujeAdminowi()
+        {
+            using (var smtp = new SmtpTestowy())
+            {
+                const string nazwa = "Wsad testowy";
+                UIManager.Wczytaj();
+                var p = new Profil { NazwaProfilu = nazwa, ERP_Podmiot = "Firma", ERP_Operator = "Szef", ERP_ZapisujHaslo = true,
+                                     Licencja_NIP = "1234563218", Licencja_Klucz = "KLUCZ-TESTOWY", Logi_WysylajRaport = true, Logi_AdresAdmina = "admin@firma.test" };
+                p.ERP_Haslo = "tajne";
+                UstawKonto(p, smtp);
+                UIManager.Ustawienia.Profile.RemoveAll(x => x.NazwaProfilu == nazwa);
+                UIManager.Ustawienia.Profile.Add(p);
+                UIManager.Zapisz();
+
+                int kod = await new TrybWsadowy(new Dictionary<string, string> { { "-profil", nazwa } }).UruchomAsync();
+
+                Assert.Equal(TrybWsadowy.KOD_BLAD_KRYTYCZNY, kod);
+                string log = File.ReadAllText(Path.Combine(UstawieniaGlobalne.SciezkaLogow, TrybWsadowy.PrefiksLogu(nazwa) + "_" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt"));
+                Assert.Contains("wymaga aktywnej licencji", log);
+                Assert.Contains("kod wyjścia 2", log);
+                var w = Assert.Single(smtp.Wiadomosci);
+                Assert.Equal(new[] { "admin@firma.test" }, w.Adresaci);
+                var mail = MimeMessage.Load(new MemoryStream(w.Dane));
+                Assert.StartsWith("[BŁĄD KRYTYCZNY]", mail.Subject);
+                Assert.Contains(mail.Attachments, a => a.ContentDisposition.FileName.EndsWith(".txt"));
+            }
+        }
+    }
+}
