@@ -116,7 +116,7 @@ namespace zensatia
                         {
                             // Each attachment opens a read stream on the file and is sent as
                             // Base64 under its bare file name.
-                            var attach = new MimePart("application/vnd.ms-excel", "xlsx")
+                            var attach = new MimePart("application", "vnd.ms-excel")
                             {
                                 Content = new MimeContent(File.OpenRead(plik), ContentEncoding.Default),
                                 ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
@@ -127,7 +127,7 @@ namespace zensatia
                         }
                         if (plik.ToLower().EndsWith(".pdf"))
                         {
-                            var attach = new MimePart("application/pdf", "pdf")
+                            var attach = new MimePart("application", "pdf")
                             {
                                 Content = new MimeContent(File.OpenRead(plik), ContentEncoding.Default),
                                 ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
@@ -138,7 +138,7 @@ namespace zensatia
                         }
                         if (plik.ToLower().EndsWith(".csv"))
                         {
-                            var attach = new MimePart("text/csv", "csv")
+                            var attach = new MimePart("text", "csv")
                             {
                                 Content = new MimeContent(File.OpenRead(plik), ContentEncoding.Default),
                                 ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
@@ -161,7 +161,7 @@ namespace zensatia
                         }
                         if (plik.ToLower().EndsWith(".xml"))
                         {
-                            var attach = new MimePart("application/xml", "xml")
+                            var attach = new MimePart("application", "xml")
                             {
                                 Content = new MimeContent(File.OpenRead(plik), ContentEncoding.Default),
                                 ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
