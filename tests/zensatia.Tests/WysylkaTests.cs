@@ -60,7 +60,7 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_V
         }
 
         // Konto pocztowe profilu wskazuje serwer SMTP testu.
-        static void UstawKonto(Profil p, SmtpTestowy smtp)
+        internal static void UstawKonto(Profil p, SmtpTestowy smtp)
         {
             p.Email.MailSerwer = "localhost";
             p.Email.MailPort = smtp.Port;
