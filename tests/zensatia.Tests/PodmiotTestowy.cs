@@ -86,7 +86,7 @@ INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_JednMiary, tw_IdVatSp) VAL
         // Konwerter programu nad uruchomionym Subiektem zaślepki.
         public static Konwerter Konwerter(object sub, UstawieniaUI ui = null)
         {
-            return (Konwerter)Activator.CreateInstance(typeof(Konwerter), false, null, ui ?? new UstawieniaUI(), Wolaj(Wolaj(sub, "Baza"), "Polaczenie"),
+            return (Konwerter)Activator.CreateInstance(typeof(Konwerter), true, null, ui ?? new UstawieniaUI(), Wolaj(Wolaj(sub, "Baza"), "Polaczenie"),
                 Wolaj(sub, "KontrahenciManager"), Wolaj(sub, "SuDokumentyManager"), Wolaj(sub, "TowaryManager"), new erpLinker_EDI_XML.AddressData());
         }
     }

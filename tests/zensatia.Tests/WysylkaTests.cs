@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using Microsoft.Data.Sqlite;
 using MimeKit;
 using OfficeOpenXml;
 using Xunit;
@@ -19,44 +18,16 @@ namespace zensatia.Tests
     [Collection("Sfera")]
     public class WysylkaTests
     {
-        static readonly string Katalog = Path.Combine(Path.GetTempPath(), "zensatia_wysylka_" + Guid.NewGuid().ToString("N"));
-
-        // Podmiot zaślepki Sfery: firma, kontrahent z e-mailem, towar i jedna FS z dzisiaj.
-        static string UtworzPodmiot(string nazwa)
+        // Podmiot zaślepki Sfery (PodmiotTestowy) z jedną FS z dzisiaj.
+        static string UtworzPodmiot()
         {
-            Directory.CreateDirectory(Katalog);
-            Environment.SetEnvironmentVariable("ZENSATIA_FOLDER_BAZ", Katalog);
-            using (var c = new SqliteConnection("Data Source=" + ZenleZa.Podmiot.Utworz(nazwa) + ";Pooling=False"))
-            {
-                c.Open();
-                var cmd = c.CreateCommand();
-                cmd.CommandText = @"
-INSERT INTO pd_Uzytkownik VALUES (1, 'Szef', 'Jan', 'Nowak', $haslo);
-INSERT INTO sl_Panstwo VALUES (1, 'Polska', 'PL', 1);
-INSERT INTO sl_Magazyn VALUES (1, 'MAG', 'Główny', 1);
-INSERT INTO sl_StawkaVAT VALUES (1, 'Podstawowa', 23, '23', 1);
-INSERT INTO adr__Ewid (adr_Id, adr_IdObiektu, adr_TypAdresu, adr_Nazwa, adr_NazwaPelna, adr_Ulica, adr_NrDomu, adr_Kod, adr_Miejscowosc, adr_IdPanstwo, adr_NIP)
-  VALUES (1, NULL, 8, 'Firma', 'Firma Testowa Sp. z o.o.', 'Prosta', '1', '00-001', 'Warszawa', 1, '1234563218'),
-         (2, 1, 1, 'Odbiorca', 'Odbiorca S.A.', 'Długa', '5', '30-001', 'Kraków', 1, '9876543210');
-INSERT INTO kh__Kontrahent (kh_Id, kh_Symbol, kh_EMail) VALUES (1, 'ODB', 'klient@odbiorca.test');
-INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_PodstKodKresk, tw_JednMiary, tw_IdVatSp) VALUES (1, 'TW1', 'Towar testowy', '5901234123457', 'szt.', 1);
+            string nazwa = PodmiotTestowy.Utworz();
+            PodmiotTestowy.Sql(nazwa, "UPDATE tw__Towar SET tw_PodstKodKresk = '5901234123457' WHERE tw_Id = 1;" + $@"
 INSERT INTO dok__Dokument (dok_Id, dok_Typ, dok_NrPelny, dok_Nr, dok_MagId, dok_PlatnikId, dok_DataWyst, dok_DataMag, dok_Uwagi, dok_WartNetto, dok_WartVat, dok_WartBrutto, dok_KwDoZaplaty, dok_Waluta, dok_PlatPrzelew)
-  VALUES (1, 2, 'FS 7/2026', 7, 1, 1, $dzis, $dzis, 'Uwagi testowe', 100, 23, 123, 123, 'PLN', 123);
+  VALUES (1, 2, 'FS 7/2026', 7, 1, 1, '{DateTime.Now:yyyy-MM-dd HH:mm:ss}', '{DateTime.Now:yyyy-MM-dd HH:mm:ss}', 'Uwagi testowe', 100, 23, 123, 123, 'PLN', 123);
 INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_VatId, ob_VatProcent, ob_CenaNetto, ob_CenaBrutto, ob_WartNetto, ob_WartBrutto, ob_WartNettoPrzedRabatem, ob_WartBruttoPrzedRabatem)
-  VALUES (1, 1, 1, 1, 2, 'szt.', 1, 23, 50, 61.5, 100, 123, 100, 123);";
-                cmd.Parameters.AddWithValue("$haslo", new ZenleZa.Dodatki().Szyfruj("tajne"));
-                cmd.Parameters.AddWithValue("$dzis", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-                cmd.ExecuteNonQuery();
-            }
+  VALUES (1, 1, 1, 1, 2, 'szt.', 1, 23, 50, 61.5, 100, 123, 100, 123);");
             return nazwa;
-        }
-
-        // Typy Sfery są osadzonymi typami COM programu: test sięga do nich przez refleksję.
-        static object Wolaj(object o, string typ, string czlonek, params object[] arg)
-        {
-            Type t = typ == null ? o.GetType() : typeof(Konwerter).Assembly.GetType("ZenleZa." + typ);
-            var wlasciwosc = t.GetProperty(czlonek);
-            return wlasciwosc != null ? wlasciwosc.GetValue(o) : t.GetMethod(czlonek).Invoke(o, arg);
         }
 
         // Konto pocztowe profilu wskazuje serwer SMTP testu.
@@ -79,24 +50,22 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_V
                 UstawKonto(UIManager.Ustawienia.Aktywny, smtp);
                 EksportService.WczytajUstawienia();
 
-                var gt = new ZenleZa.GT { Baza = UtworzPodmiot("wysylka_" + Guid.NewGuid().ToString("N")), Operator = "Szef", OperatorHaslo = new ZenleZa.Dodatki().Szyfruj("tajne") };
-                object sub = gt.Uruchom(0, 2);
-                var konwerter = (Konwerter)Activator.CreateInstance(typeof(Konwerter), true, null, new UstawieniaUI(), Wolaj(Wolaj(sub, "Subiekt", "Baza"), "Baza", "Polaczenie"),
-                    Wolaj(sub, "Subiekt", "KontrahenciManager"), Wolaj(sub, "Subiekt", "SuDokumentyManager"), Wolaj(sub, "Subiekt", "TowaryManager"), new erpLinker_EDI_XML.AddressData());
+                object sub = PodmiotTestowy.Uruchom(UtworzPodmiot());
+                var konwerter = PodmiotTestowy.Konwerter(sub);
                 var zapisywacz = new Zapisywacz(null, new UstawieniaUI());
-                object sd = Wolaj(Wolaj(sub, "Subiekt", "SuDokumentyManager"), "SuDokumentyManager", "Wczytaj", 1);
-                string numer = (string)Wolaj(sd, "SuDokument", "NumerPelny");
+                object sd = PodmiotTestowy.Wolaj(PodmiotTestowy.Wolaj(sub, "SuDokumentyManager"), "Wczytaj", 1);
+                string numer = (string)PodmiotTestowy.Wolaj(sd, "NumerPelny");
 
-                var dok = (PreDokument)Wolaj(konwerter, null, "Pobierz_Jeden_PreDokumentXML", sd);
+                var dok = (PreDokument)PodmiotTestowy.Wolaj(konwerter, "Pobierz_Jeden_PreDokumentXML", sd);
                 var pliki = new List<string>
                 {
-                    zapisywacz.Zapisz_Dysk_PojedynczyExcel(((KonwerterResult)Wolaj(konwerter, null, "Pobierz_Jeden_Excel", sd)).Excel, numer),
+                    zapisywacz.Zapisz_Dysk_PojedynczyExcel(((KonwerterResult)PodmiotTestowy.Wolaj(konwerter, "Pobierz_Jeden_Excel", sd)).Excel, numer),
                     zapisywacz.Zapisz_Dysk_PreDocument(dok),
                     zapisywacz.Zapisz_Dysk_PojdynczyPdf_Path(numer)
                 };
                 typeof(SferaService).GetMethod("DrukujPdf").Invoke(null, new[] { sd, null, pliki[2] });
                 MailSender.SendMail(dok.Klient.Email, EksportService.GenerujTopic(dok), EksportService.GenerujBody(dok), pliki);
-                Wolaj(sub, "Subiekt", "Zakoncz");
+                PodmiotTestowy.Wolaj(sub, "Zakoncz");
                 pliki.ForEach(File.Delete);
 
                 var w = Assert.Single(smtp.Wiadomosci);
