@@ -85,6 +85,7 @@ namespace zensatia
                 throw new Exception("Wystąpił błąd podczas pobierania ustawień konfiguracji maila: " + ex.Message);
             }
 
+            MimeMessage message = null;
             try
             {
                 //Split sprawdza czy istnieje więcej odbiorców transmisji maila
@@ -94,7 +95,7 @@ namespace zensatia
                     throw new Exception("Nie wskazano żadnego maila odbiorcy");
                 }
 
-                MimeMessage message = new MimeMessage();
+                message = new MimeMessage();
                 // The sender's display name and address are both the configured address.
                 message.From.Add(new MailboxAddress(Adres, Adres));
                 foreach (string adresOdbiorcy in emails)
@@ -267,6 +268,12 @@ namespace zensatia
                 if (!(ex is BladTimeoutSmtp) && CzyTimeout(ex))
                     throw new BladTimeoutSmtp("Serwer poczty nie odpowiedział w wyznaczonym czasie: " + ex.Message, ex);
                 throw ex;
+            }
+            finally
+            {
+                // Zamyka strumienie załączników, żeby pliki (log, pliki tymczasowe) były od razu wolne.
+                if (message != null)
+                    message.Dispose();
             }
         }
 

@@ -244,6 +244,18 @@ namespace zensatia
 
         private void PrzelaczProfil(Profil profil)
         {
+            if (EksportService.Pracuje)
+            {
+                MessageBox.Show("Trwa wysyłka — profil można zmienić po jej zakończeniu.",
+                    "Wysyłka trwa", MessageBoxButton.OK, MessageBoxImage.Warning);
+                OdswiezListeProfili();
+                return;
+            }
+
+            // Połączenie dotyczy podmiotu poprzedniego profilu — nowy łączy się od nowa.
+            if (SferaService.Uruchomiona)
+                SferaService.Zakoncz();
+
             UIManager.Ustawienia.AktywnyProfilNazwa = profil.NazwaProfilu;
             UIManager.Zapisz();
 
@@ -252,6 +264,11 @@ namespace zensatia
             PokazStanPolaczenia();
             MainWindow_Ustawienia.PrzeladujZProfilu();
             MainWindow_Ustawienia.OdswiezPolecenieWsadu();
+            OdswiezBanery();
+
+            // Jak przy starcie: profil z zapamiętanym hasłem łączy się sam.
+            if (profil.MSSQL_SkonfigurowanoPolaczenie && profil.ERP_ZapisujHaslo)
+                UruchomSfere(true);
             UruchomAutomatZProfilu();
             SprawdzLicencjeBezBledow();
         }

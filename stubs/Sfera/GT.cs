@@ -2,12 +2,16 @@
 // podmiotu SQLite (<ZENSATIA_FOLDER_BAZ>/<Baza>.sqlite), sprawdza operatora i hasło z tabeli pd_Uzytkownik.
 // Tryb automatyczny (bez GT.Baza) bierze podmiot ze zmiennej ZENSATIA_PODMIOT. Błędy startu to COMException
 // z kodami HRESULT, które nazywa BledySfery.
+// Dodatki odpowiada na CLSID, przez który program tworzy je w 3KSeF.cs (COM, po regasm /codebase zensatia.exe);
+// to jedyny typ programu widoczny dla COM.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Data.Sqlite;
+
+[assembly: ComVisible(false)]
 
 namespace ZenleZa
 {
@@ -61,6 +65,8 @@ namespace ZenleZa
         }
     }
 
+    [ComVisible(true)]
+    [Guid("E75FAF1E-827E-4971-A436-7921540C40DE")]
     public class Dodatki
     {
         // Hasło operatora w postaci, w jakiej zaślepka trzyma je w pd_Uzytkownik.uz_Haslo: SHA-256 szesnastkowo.

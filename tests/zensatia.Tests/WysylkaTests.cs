@@ -127,6 +127,7 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_V
                 string log = File.ReadAllText(Path.Combine(UstawieniaGlobalne.SciezkaLogow, TrybWsadowy.PrefiksLogu(nazwa) + "_" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt"));
                 Assert.Contains("wymaga aktywnej licencji", log);
                 Assert.Contains("kod wyjścia 2", log);
+                Assert.Contains("Wysłano raport z trybu wsadowego na adres: admin@firma.test.", log);
                 var w = Assert.Single(smtp.Wiadomosci);
                 Assert.Equal(new[] { "admin@firma.test" }, w.Adresaci);
                 var mail = MimeMessage.Load(new MemoryStream(w.Dane));
