@@ -299,8 +299,8 @@ namespace zensatia
                 if (e is TimeoutException)
                     return true;
                 // Upływ ReadTimeout gniazda: TimedOut (Windows) albo WouldBlock (Mono)
-                if (e is System.Net.Sockets.SocketException && (((System.Net.Sockets.SocketException)e).SocketErrorCode == System.Net.Sockets.SocketError.TimedOut
-                    || ((System.Net.Sockets.SocketException)e).SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock))
+                if (e is System.Net.Sockets.SocketException se && (se.SocketErrorCode == System.Net.Sockets.SocketError.TimedOut
+                    || se.SocketErrorCode == System.Net.Sockets.SocketError.WouldBlock))
                     return true;
             }
             return false;
