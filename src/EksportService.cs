@@ -262,9 +262,13 @@ namespace zensatia
                             return true;
                         }
                     }
-                    else
+                    else if (!trybCichy)
                     {
                         MessageBox.Show("Nie wybrano żadnego dokumentu do wysyłki", "Nie wybrano dokumentów");
+                    }
+                    else
+                    {
+                        DodajLog(new WiadomoscLoga("Nie wybrano żadnego dokumentu do wysyłki", ERodzajInfo.Blad));
                     }
                 }
             }
@@ -1066,7 +1070,7 @@ namespace zensatia
         /// </summary>
         public static string GenerujBody(string szablonTresc, PreDokument dok, bool dolaczStopke, IDictionary<string, string> polaWlasne)
         {
-            var szablon = szablonTresc;
+            var szablon = szablonTresc ?? "";
 
             if (!szablon.ToLower().Contains("<br>") && !szablon.ToLower().Contains("<br/>") && !szablon.ToLower().Contains("<br />"))
                 szablon = szablon.Replace("\n", "<br />");
@@ -1362,10 +1366,10 @@ namespace zensatia
                 linieLogow.Clear();
             }
 
+            linieLogow.Add(czasZLogiem);
+
             if (zapiszOdRazuPlik)
                 Logs.Zapisz(linieLogow.ToList()).ConfigureAwait(false);
-
-            linieLogow.Add(czasZLogiem);
             OnLog?.Invoke(log);
         }
         #endregion

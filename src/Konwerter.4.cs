@@ -136,6 +136,10 @@ namespace zensatia
                 {
                     try { excelWorksheet.Cells[wiersz, kolumna++].Value = suDok.PlatnoscKredytTermin.ToString(); } catch { }
                 }
+                else
+                {
+                    kolumna++;
+                }
                 excelWorksheet.Cells[wiersz, kolumna++].Value = suDok.Uwagi;
                 excelWorksheet.Cells[wiersz, kolumna++].Value = "";
             }

@@ -42,6 +42,7 @@ namespace zensatia
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

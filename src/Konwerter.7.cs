@@ -91,7 +91,7 @@ namespace zensatia
             }
 
             catch (Exception)
-            { }
+            { throw; }
             finally { try { gtKh.Zamknij(); } catch { } }
 
             return kh;

@@ -79,8 +79,8 @@ namespace zensatia
                 }
                 try
                 {
-                    zwrot.Dlugosc = tw.Szerokosc;
-                    zwrot.Szerokosc = tw.Glebokosc;
+                    zwrot.Dlugosc = tw.Glebokosc;
+                    zwrot.Szerokosc = tw.Szerokosc;
                     zwrot.Wysokosc = tw.Wysokosc; ;
                     zwrot.Waga = tw.MasaNetto;
                 }
@@ -91,8 +91,9 @@ namespace zensatia
 
                 return zwrot;
             }
-            catch( Exception )
+            catch( Exception ex )
             {
+                worker?.ReportProgress( 0, new WiadomoscLoga( "Błąd podczas wczytywania kartoteki o ID=" + idTw + ": " + ex.Message, ERodzajInfo.Blad ) );
                 return zwrot;
             }
             finally

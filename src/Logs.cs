@@ -9,6 +9,7 @@ namespace zensatia
     public static class Logs
     {
         public static readonly string Path = UstawieniaGlobalne.SciezkaLogow;
+        private static int numerZapisu; //kolejny numer w nazwie pliku: dwa zapisy w tej samej sekundzie nie nadpisują się
 
         public static async Task Zapisz(IEnumerable<string> linie)
         {
@@ -37,7 +38,7 @@ namespace zensatia
         private static string PobierzPrzedrostekNazwyPliku()
         {
             var a = DateTime.Now;
-            return a.Year.ToString() + a.ToString("MM") + a.ToString("dd") + "_" + a.ToString("HH") + a.ToString("mm") + a.ToString("ss") + ".txt";
+            return a.Year.ToString() + a.ToString("MM") + a.ToString("dd") + "_" + a.ToString("HH") + a.ToString("mm") + a.ToString("ss") + "_" + System.Threading.Interlocked.Increment(ref numerZapisu) + ".txt";
         }
     }
 }

@@ -38,6 +38,29 @@ namespace zensatia
         {
         }
 
+        /// <summary>
+        /// WebClient whose FTP requests take the account's SSL setting, as the listing request does.
+        /// </summary>
+        private class KlientFTP : WebClient
+        {
+            private readonly bool ssl;
+
+            public KlientFTP(bool ssl)
+            {
+                this.ssl = ssl;
+            }
+
+            protected override WebRequest GetWebRequest(Uri adres)
+            {
+                WebRequest zadanie = base.GetWebRequest(adres);
+                if (zadanie is FtpWebRequest ftp)
+                {
+                    ftp.EnableSsl = ssl;
+                }
+                return zadanie;
+            }
+        }
+
         public PolaczenieFTP(string serwer, string uzytkownik, string haslo, bool ssl = false, string nazwaPliku = "")
         {
             FTP_Serwer = serwer;
@@ -89,6 +112,7 @@ namespace zensatia
                 sprawdz.Credentials = new NetworkCredential(FTP_Uzytkownik, FTP_Haslo);
                 sprawdz.AuthenticationLevel = System.Net.Security.AuthenticationLevel.None;
                 sprawdz.ImpersonationLevel = TokenImpersonationLevel.Identification;
+                sprawdz.EnableSsl = this.FTP_SSL;
 
                 using (FtpWebResponse odpowiedz = (FtpWebResponse)sprawdz.GetResponse())
                 using (Stream respStream = odpowiedz.GetResponseStream())
@@ -124,7 +148,7 @@ namespace zensatia
             {
                 if (ext.ToLower() == ".xls" || ext.ToLower() == ".xlsx" || ext.ToLower() == ".xml" || ext.ToLower() == ".csv" || ext.ToLower() == ".txt")
                 {
-                    using (WebClient request = new WebClient())
+                    using (WebClient request = new KlientFTP(FTP_SSL))
                     {
                         request.Credentials = new NetworkCredential(FTP_Uzytkownik, FTP_Haslo);
                         // The whole file is held in memory before it is written.
@@ -157,7 +181,7 @@ namespace zensatia
             //jeżeli podana została nazwa pliku do pobrania
             if (nazwaPliku != null)
             {
-                using (WebClient request = new WebClient())
+                using (WebClient request = new KlientFTP(FTP_SSL))
                 {
                     request.Credentials = new NetworkCredential(FTP_Uzytkownik, FTP_Haslo);
                     byte[] fileData = request.DownloadData(FTP_Serwer + "/" + nazwaPliku);
@@ -179,7 +203,7 @@ namespace zensatia
 
                 foreach (var f in lista)
                 {
-                    using (WebClient request = new WebClient())
+                    using (WebClient request = new KlientFTP(FTP_SSL))
                     {
                         request.Credentials = new NetworkCredential(FTP_Uzytkownik, FTP_Haslo);
                         // One failed download throws and stops the loop; files saved before it
@@ -201,7 +225,7 @@ namespace zensatia
 
         public void WyslijPlik(string path, string nazwaPliku)
         {
-            using (WebClient request = new WebClient())
+            using (WebClient request = new KlientFTP(FTP_SSL))
             {
                 request.Credentials = new NetworkCredential(FTP_Uzytkownik, FTP_Haslo);
                 // The remote name goes into the URL and the local path is the source of the

@@ -67,6 +67,7 @@ namespace zensatia {
             r.Add(RW);
             r.Add(MM);
             r.Add(FSk);
+            r.Add(FZk);
             r.Add(ZW);
 
             return r;

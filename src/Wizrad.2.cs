@@ -211,6 +211,7 @@ namespace zensatia
 							catch (Exception ex2)
 							{
 								this.backgroundWorker1.ReportProgress(0, new WiadomoscLoga("Błąd podczas zapisywania pliku [" + filename + "] na dysku: " + ex2.Message, ERodzajInfo.Blad));
+								throw new Exception("Nie wysłano " + numerDokumentu + " — nie udało się wygenerować pliku PDF (szczegóły powyżej).");
 							}
 						}
 						send = this.WyslijPliki_1Dok(predok, tempFiles);
@@ -272,7 +273,7 @@ namespace zensatia
 				{
 					Thread.Sleep(this.rdm.Next(this.uiSettings.AntySpamPauzaCo1Mail_Od, this.uiSettings.AntySpamPauzaCo1Mail_Do + 1) * 1000);
 				}
-				if (this.uiSettings.AntySpamPauzaCoZadanyCzas && w + 1 >= this.uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu)
+				if (this.uiSettings.AntySpamPauzaCoZadanyCzas && w >= this.uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu)
 				{
 					this.backgroundWorker1.ReportProgress(0, new WiadomoscLoga("Przerwa po osiągnięciu " + this.uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu.ToString(), ERodzajInfo.Ostrzezenie));
 					Thread.Sleep(this.uiSettings.AntySpamPauzaCoZadanyCzas_CzasPrzerwy * 1000);

@@ -440,6 +440,7 @@ namespace zensatia
             }
             catch (Exception ex)
             {
+                System.Windows.Forms.MessageBox.Show("Błąd podczas zapisywania ustawień:\n\n" + ex.Message, "Błąd zapisywania ustawień", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
 

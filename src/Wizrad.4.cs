@@ -186,12 +186,18 @@ namespace zensatia
             rs.CursorLocation = ADODB.CursorLocationEnum.adUseClient;
             rs.Open(zapytanieSQL, subConn, ADODB.CursorTypeEnum.adOpenForwardOnly, ADODB.LockTypeEnum.adLockReadOnly, -1);
 
-            while (!rs.EOF)
+            try
             {
-                data = (DateTime?)rs.Fields["kh_EFakturyData"].Value;
-                break;
+                while (!rs.EOF)
+                {
+                    data = rs.Fields["kh_EFakturyData"].Value as DateTime?;
+                    break;
+                }
             }
-            rs.Close();
+            finally
+            {
+                rs.Close();
+            }
             return data;
         }
 
@@ -318,8 +324,8 @@ namespace zensatia
             {
                 try
                 {
-                    int wersjaKomp = Int32.Parse(UstawieniaGlobalne.Wersja.Replace(".", ""));
-                    int wersjaAkt = Int32.Parse(UstawieniaGlobalne.InfoOWersji[0].Replace(".", ""));
+                    Version wersjaKomp = new Version(UstawieniaGlobalne.Wersja);
+                    Version wersjaAkt = new Version(UstawieniaGlobalne.InfoOWersji[0]);
                     if (wersjaAkt == wersjaKomp)
                     {
                         labelWersja.LinkColor = Color.DarkGreen;
@@ -553,13 +559,13 @@ namespace zensatia
                 Logger.Zapisz(listViewLogi.Items).ConfigureAwait(false);
                 listViewLogi.Items.RemoveAt(0);
             }
+
+            listViewLogi.Items.Add(logi).EnsureVisible();
+            listViewLogi.Columns[0].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
             if (zapiszOdRazuPlik)
             {
                 Logger.Zapisz(listViewLogi.Items).ConfigureAwait(false);
             }
-
-            listViewLogi.Items.Add(logi).EnsureVisible();
-            listViewLogi.Columns[0].AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
         }
 
         private void ZmienStanUI(bool stan)

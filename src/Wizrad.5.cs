@@ -276,9 +276,10 @@ namespace zensatia
                 {
                     var preDok = UtworzTestowyPreDokument();
 
-                    webBrowser1.Navigate("about:blank");
-                    webBrowser1.Document?.Write(GenerujBody(preDok));
-                    webBrowser1.Refresh();
+                    if (webBrowser1.Document == null)
+                        webBrowser1.DocumentText = GenerujBody(preDok);
+                    else
+                        webBrowser1.Document.OpenNew(true).Write(GenerujBody(preDok));
                 }
                 catch (Exception ex)
                 {

@@ -41,6 +41,7 @@ namespace zensatia
             if (uiSettings.WysylajPai) rodzajDok.Add($"(dok_Typ = {TypyDokumentow.PAi.Typ_GT} AND dok_Podtyp = 2)");
             if (uiSettings.WysylajKfs) rodzajDok.Add($"dok_Typ = {TypyDokumentow.FSk.Typ_GT}");
             if (uiSettings.WysylajZw) rodzajDok.Add($"(dok_Typ = {TypyDokumentow.ZW.Typ_GT} AND dok_PlatnikId IS NOT NULL)");
+            if (rodzajDok.Count == 0) return listaDokSql; //żaden typ nie jest wysyłany — nie ma czego szukać
             
             string warunekTyp = "(" + string.Join(" OR ", rodzajDok) + ")";
 
@@ -51,6 +52,9 @@ namespace zensatia
                 if (idMag != null) magazyny += $"{idMag.Id},";
             }
             if (magazyny.EndsWith(",")) magazyny = magazyny.Substring(0, magazyny.Length - 1);
+            if (magazyny == "")
+                throw new Exception("Nie wybrano magazynu albo żaden z magazynów zaznaczonych w ustawieniach nie istnieje w tym podmiocie Subiekta GT — nic nie wysłano. " +
+                    "Popraw wybór magazynów w zakładce „Wybrane dokumenty”.");
 
             string warunekOkresu = "";
             if (uiSettings.EksportOkres_Dzisiaj)

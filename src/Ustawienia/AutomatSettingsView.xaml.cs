@@ -74,8 +74,7 @@ namespace zensatia.Ustawienia
                 // Nieprawidłowa liczba minut wyłącza automatyczną wysyłkę.
                 if (_settings.UruchamiajEksportAutomatycznie_Minuty < 1)
                     checkBoxTimer.IsChecked = false;
-                else
-                    textBoxMinuty.Text = OgraniczDoZakresu(_settings.UruchamiajEksportAutomatycznie_Minuty, 1, 99999999).ToString();
+                textBoxMinuty.Text = OgraniczDoZakresu(_settings.UruchamiajEksportAutomatycznie_Minuty, 1, 99999999).ToString();
 
                 checkBoxTylkoKhZeZgoda.IsChecked = _settings.WysylajTylkoDoKhZeZgoda;
                 checkBoxPomijajWczesniejWyeksportowane.IsChecked = _settings.PomijajWczesniejWyeksportowane;

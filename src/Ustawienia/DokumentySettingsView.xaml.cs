@@ -31,6 +31,7 @@ namespace zensatia.Ustawienia
             if (!_slownikiZaladowane && SferaService.Uruchomiona)
             {
                 ZaladujSlowniki();
+                _ustawieniaWczytane = false; //ustawienia trzeba nałożyć na świeżo wczytane słowniki
             }
             OdswiezBanerSfery();
 

@@ -183,13 +183,13 @@ namespace zensatia.Wysylka
                 Logi.RemoveAt(0);
             }
 
+            var w = new WiadomoscLoga(prefix, log.RodzajInfo);
+            Logi.Add(w);
+
             if (zapiszOdRazuPlik)
             {
                 ZapiszLogiDoPliku();
             }
-
-            var w = new WiadomoscLoga(prefix, log.RodzajInfo);
-            Logi.Add(w);
 
             try
             {

@@ -1,4 +1,5 @@
-// Konwerter (dokument Subiekta → PreDokument): wybór adresu dostawy, rodzaj płatności, symbol stawki VAT.
+// Konwerter (dokument Subiekta → PreDokument): wybór adresu dostawy, rodzaj płatności, symbol stawki VAT,
+// błąd wczytania kontrahenta.
 using System;
 using System.Linq;
 using Xunit;
@@ -61,6 +62,22 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_VatId, o
             var p = Dokumenty()[0].Produkty;
             Assert.Equal(new[] { "23", "zw", null, null }, p.Select(x => x.VatSymbol));
             Assert.Equal(new decimal?[] { 23, 0, 8, null }, p.Select(x => x.Vat));
+        }
+
+        [Fact]
+        public void BladWczytaniaKontrahenta_PrzerywaDokumentXmlIExcel()
+        {
+            object sub = PodmiotTestowy.Uruchom(PodmiotTestowy.Utworz("INSERT INTO dok__Dokument (dok_Id, dok_Typ, dok_NrPelny, dok_PlatnikId) VALUES (1, 2, 'FS 1', 99);"));
+            try
+            {
+                Konwerter konwerter = PodmiotTestowy.Konwerter(sub);
+                object sd = PodmiotTestowy.Wolaj(PodmiotTestowy.Wolaj(sub, "SuDokumentyManager"), "Wczytaj", 1);
+                var xml = Assert.ThrowsAny<Exception>(() => PodmiotTestowy.Wolaj(konwerter, "Pobierz_Jeden_PreDokumentXML", sd)).GetBaseException();
+                var excel = Assert.ThrowsAny<Exception>(() => PodmiotTestowy.Wolaj(konwerter, "Pobierz_Jeden_Excel", sd)).GetBaseException();
+                Assert.Equal("Błąd podczas wczytywania danych sprzedawcy z Subiekta: Nie znaleziono obiektu: kontrahent o Id=99.", xml.Message);
+                Assert.Equal("Błąd podczas wczytywania danych kupującego z Subiekta: Nie znaleziono obiektu: kontrahent o Id=99.", excel.Message);
+            }
+            finally { PodmiotTestowy.Wolaj(sub, "Zakoncz"); }
         }
     }
 }

@@ -1,7 +1,10 @@
-// Logi trybu bezobsługowego: plik na dzień, bufor raportu z limitem, log złożony i ciche powiadomienia.
+// Logi trybu bezobsługowego: plik na dzień, bufor raportu z limitem, log złożony i ciche powiadomienia;
+// log wysyłki zapisany od razu do pliku.
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 using zensatia.Serwis;
 
@@ -61,6 +64,18 @@ namespace zensatia.Tests
             Assert.Contains("] Pytanie: Usunąć? → [auto: NIE]", bufor.Tekst());
             Assert.Contains("] BŁĄD: BŁĄD KRYTYCZNY: Awaria", bufor.Tekst());
             Assert.True(new CichePowiadomienia(null).Pytanie("Dalej?"));
+        }
+
+        [Fact]
+        public void LogWysylki_ZapisOdRazuDoPlikuObejmujeTenWpis()
+        {
+            string wpis = "Brak połączenia z Subiektem GT " + Guid.NewGuid().ToString("N");
+            typeof(EksportService).GetMethod("DodajLog", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new WiadomoscLoga(wpis, ERodzajInfo.Blad), true });
+
+            Func<string, string> czytaj = f => { try { return File.ReadAllText(f); } catch (IOException) { return ""; } };
+            Assert.True(SpinWait.SpinUntil(() => Directory.Exists(Logs.Path)
+                && Directory.GetFiles(Logs.Path, "logi*.txt").Any(f => czytaj(f).Contains("[BŁĄD] " + wpis)), 5000));
         }
     }
 }

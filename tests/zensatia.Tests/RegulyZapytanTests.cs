@@ -90,6 +90,14 @@ namespace zensatia.Tests
             Assert.StartsWith("Żadna z kategorii zaznaczonych w ustawieniach (Nieznana, Inna) nie istnieje", ex.Message);
         }
 
+        [Fact]
+        public void Magazyny_ZadenNieIstnieje_Blad()
+        {
+            var u = new DokumentySettings { EksportujMagazyny = { "XYZ" } };
+            var ex = Assert.ThrowsAny<Exception>(() => Wybrane(u, D(1)));
+            Assert.StartsWith("Nie wybrano magazynu albo żaden z magazynów zaznaczonych w ustawieniach nie istnieje", ex.Message);
+        }
+
         [Theory]
         [InlineData(EFiltrKSeF.Wszystkie, new[] { 1, 2, 3, 4, 5, 6, 7 })]
         [InlineData(EFiltrKSeF.TylkoWystawioneDoKSeF, new[] { 1, 2, 3, 4, 6 })]

@@ -22,7 +22,7 @@ namespace zensatia.Tests
         static string UtworzPodmiot()
         {
             string nazwa = PodmiotTestowy.Utworz();
-            PodmiotTestowy.Sql(nazwa, "UPDATE tw__Towar SET tw_PodstKodKresk = '5901234123457' WHERE tw_Id = 1;" + $@"
+            PodmiotTestowy.Sql(nazwa, "UPDATE tw__Towar SET tw_PodstKodKresk = '5901234123457', tw_Szerokosc = 10, tw_Wysokosc = 20, tw_Glebokosc = 30 WHERE tw_Id = 1;" + $@"
 INSERT INTO dok__Dokument (dok_Id, dok_Typ, dok_NrPelny, dok_Nr, dok_MagId, dok_PlatnikId, dok_DataWyst, dok_DataMag, dok_Uwagi, dok_WartNetto, dok_WartVat, dok_WartBrutto, dok_KwDoZaplaty, dok_Waluta, dok_PlatPrzelew)
   VALUES (1, 2, 'FS 7/2026', 7, 1, 1, '{DateTime.Now:yyyy-MM-dd HH:mm:ss}', '{DateTime.Now:yyyy-MM-dd HH:mm:ss}', 'Uwagi testowe', 100, 23, 123, 123, 'PLN', 123);
 INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_VatId, ob_VatProcent, ob_CenaNetto, ob_CenaBrutto, ob_WartNetto, ob_WartBrutto, ob_WartNettoPrzedRabatem, ob_WartBruttoPrzedRabatem)
@@ -82,11 +82,15 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_V
                 var xml = (PreDokument)new XmlSerializer(typeof(PreDokument)).Deserialize(zal["FS 7_2026.xml"]);
                 Assert.Equal("FS 7/2026", xml.NumerPelny);
                 Assert.Equal("klient@odbiorca.test", xml.Klient.Email);
+                var tw = xml.Produkty[0].Towar;
+                Assert.Equal(new[] { 30m, 10m, 20m }, new[] { tw.Dlugosc, tw.Szerokosc, tw.Wysokosc });
                 using (var excel = new ExcelPackage(zal["FS 7_2026.xlsx"]))
                 {
                     var arkusz = excel.Workbook.Worksheets[1];
                     Assert.Contains(arkusz.Cells[arkusz.Dimension.Address], k => "FS 7/2026".Equals(k.Value));
                     Assert.Contains(arkusz.Cells[arkusz.Dimension.Address], k => "TW1".Equals(k.Value));
+                    // Bez terminu płatności kolejne wartości zostają pod swoimi nagłówkami.
+                    Assert.Equal(new object[] { "Uwagi", "Uwagi testowe" }, new[] { arkusz.Cells[1, 9].Value, arkusz.Cells[2, 9].Value });
                 }
             }
         }
