@@ -1,6 +1,0 @@
-namespace zensatia
-{
-    public partial class Konwerter
-    {
-    }
-}
