@@ -2,7 +2,7 @@
 // podmiotu SQLite (<ZENSATIA_FOLDER_BAZ>/<Baza>.sqlite), sprawdza operatora i hasło z tabeli pd_Uzytkownik.
 // Tryb automatyczny (bez GT.Baza) bierze podmiot ze zmiennej ZENSATIA_PODMIOT. Błędy startu to COMException
 // z kodami HRESULT, które nazywa BledySfery.
-// Dodatki odpowiada na CLSID, przez który program tworzy je w 3KSeF.cs (COM, po regasm /codebase zensatia.exe);
+// Dodatki odpowiada na CLSID, przez który program tworzy je w SferaService.cs (COM, po regasm /codebase zensatia.exe);
 // to jedyny typ programu widoczny dla COM.
 using System;
 using System.IO;
