@@ -1,11 +1,5 @@
 namespace zensatia
 {
-    /// <summary>Wyjątek: upłynął limit czasu oczekiwania serwera SMTP.</summary>
-    public class BladTimeoutSmtp : System.Exception
-    {
-        public BladTimeoutSmtp(string wiadomosc, System.Exception wewnetrzny) : base(wiadomosc, wewnetrzny) { }
-    }
-
     /// <summary>
     /// Definicja pola własnego na obiekcie sprzedażowym.
     /// </summary>
