@@ -129,7 +129,7 @@ namespace zensatia
                         {
                             erpLinker_EDI_XML.AddressData adrDostawy = new erpLinker_EDI_XML.AddressData();
 
-                            if (!System.DBNull.Value.Equals((object)suDok.AdresDostawyId))
+                            if (!System.DBNull.Value.Equals(suDok.AdresDostawyId))
                             {
                                 var adrDostId = PobierzIdhAdresuDostawy(suDok.Identyfikator);
                                 if (adrDostId > 0)

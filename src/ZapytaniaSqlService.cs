@@ -133,7 +133,7 @@ namespace zensatia
             string warunekKSeF = WarunekKSeF(uiSettings.FiltrKSeF);
             if (warunekKSeF != null && CzyBazaMaKolumnyKSeF())
             {
-                sql += $" AND (dok_Typ NOT IN ({(int)TypyDokumentow.FS.Typ_GT}, {(int)TypyDokumentow.FSk.Typ_GT}) OR ({warunekKSeF}))";
+                sql += $" AND (dok_Typ NOT IN ({TypyDokumentow.FS.Typ_GT}, {TypyDokumentow.FSk.Typ_GT}) OR ({warunekKSeF}))";
             }
 
             // Jeżeli użytkownik NIE odznaczył (wszystkie), dodajemy warunek na konkretne kategorie
@@ -154,7 +154,7 @@ namespace zensatia
 
             var rs = new Recordset();
             rs.CursorLocation = CursorLocationEnum.adUseClient;
-            rs.Open((object)sql, (object)subConn, CursorTypeEnum.adOpenForwardOnly, LockTypeEnum.adLockReadOnly, -1);
+            rs.Open(sql, subConn, CursorTypeEnum.adOpenForwardOnly, LockTypeEnum.adLockReadOnly, -1);
             while (rs.EOF == false)
             {
                 listaDokSql.Add((int)rs.Fields["dok_Id"].Value);
@@ -195,7 +195,7 @@ namespace zensatia
             var rs = new Recordset();
             string sql = "SELECT COUNT(*) AS n FROM sys.columns WHERE object_id = OBJECT_ID('dok__Dokument') AND name IN ('dok_StatusKSeF', 'dok_TrybObslugiKSeF', 'dok_NumerKSeF')";
             rs.CursorLocation = CursorLocationEnum.adUseClient;
-            rs.Open((object)sql, (object)subConn, CursorTypeEnum.adOpenForwardOnly, LockTypeEnum.adLockReadOnly, -1);
+            rs.Open(sql, subConn, CursorTypeEnum.adOpenForwardOnly, LockTypeEnum.adLockReadOnly, -1);
             int licznik = 0;
             if (!rs.EOF) licznik = Convert.ToInt32(rs.Fields["n"].Value);
             rs.Close();
