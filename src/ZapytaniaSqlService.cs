@@ -548,17 +548,17 @@ namespace zensatia
                     if (raw == null || raw is DBNull) continue;
                     switch (d.Typ)
                     {
-                        case 1:
+                        case PoleWlasneDok.TYP_DATA:
                             wartosci[d.Nazwa] = Convert.ToDateTime(raw).ToShortDateString(); break;
-                        case 2:
+                        case PoleWlasneDok.TYP_LICZBA:
                             wartosci[d.Nazwa] = Convert.ToInt64(raw).ToString(); break;
-                        case 4:
+                        case PoleWlasneDok.TYP_KWOTA:
                             wartosci[d.Nazwa] = Convert.ToDecimal(raw).ToString("N2"); break;
-                        case 7:
+                        case PoleWlasneDok.TYP_FLAGA:
                             wartosci[d.Nazwa] = Convert.ToBoolean(raw) ? "Tak" : "Nie"; break;
-                        case 5:
+                        case PoleWlasneDok.TYP_SLOWNIK:
                             wartosci[d.Nazwa] = NazwaZeSlownika(d, Convert.ToInt32(raw)); break;
-                        case 6:
+                        case PoleWlasneDok.TYP_SQL:
                             wartosci[d.Nazwa] = "";
                             break;
                         default:
