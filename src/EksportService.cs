@@ -674,7 +674,7 @@ namespace zensatia
                             {
                                 if(backgroundWorker1.CancellationPending)
                                     break;
-                                string sciezkaPDF = zapisywacz.Zapisz_Dysk_PojdynczyPdf_Path(numerDokumentu);
+                                string sciezkaPDF = zapisywacz.Zapisz_Dysk_PojedynczyPdf_Path(numerDokumentu);
                                 var nazwaPliku = Path.GetFileName(sciezkaPDF);
                                 try
                                 {

@@ -155,7 +155,7 @@ namespace zensatia
 							{
 								break;
 							}
-							string filepdf = zap.Zapisz_Dysk_PojdynczyPdf_Path(numerDokumentu);
+							string filepdf = zap.Zapisz_Dysk_PojedynczyPdf_Path(numerDokumentu);
 							string filename = Path.GetFileName(filepdf);
 							try
 							{

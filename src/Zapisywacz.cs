@@ -65,7 +65,7 @@ namespace zensatia
         }
 
         // Sam PDF drukuje Sfera pod zwróconą ścieżką
-        public string Zapisz_Dysk_PojdynczyPdf_Path(string numer)
+        public string Zapisz_Dysk_PojedynczyPdf_Path(string numer)
         {
             string sciezka = SciezkaPliku(numer, ".pdf");
             if (File.Exists(sciezka))

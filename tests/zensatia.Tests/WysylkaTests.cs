@@ -61,7 +61,7 @@ INSERT INTO dok_Pozycja (ob_Id, ob_DokId, ob_Lp, ob_TowId, ob_Ilosc, ob_Jm, ob_V
                 {
                     zapisywacz.Zapisz_Dysk_PojedynczyExcel(((KonwerterResult)PodmiotTestowy.Wolaj(konwerter, "Pobierz_Jeden_Excel", sd)).Excel, numer),
                     zapisywacz.Zapisz_Dysk_PreDocument(dok),
-                    zapisywacz.Zapisz_Dysk_PojdynczyPdf_Path(numer)
+                    zapisywacz.Zapisz_Dysk_PojedynczyPdf_Path(numer)
                 };
                 typeof(SferaService).GetMethod("DrukujPdf").Invoke(null, new[] { sd, null, pliki[2] });
                 MailSender.SendMail(dok.Klient.Email, EksportService.GenerujTopic(dok), EksportService.GenerujBody(dok), pliki);
