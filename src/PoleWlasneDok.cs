@@ -77,16 +77,16 @@ namespace zensatia
             if (kfs) { wszystkie.AddRange(new[] { TYP_OBIEKTU_KFS, TYP_OBIEKTU_KFSN }); }
             if (zw) { wszystkie.AddRange(new[] { TYP_OBIEKTU_ZW, TYP_OBIEKTU_ZWN }); }
 
-            var ztymoZnacznikiem = new System.Collections.Generic.HashSet<int>();
+            var zZnacznikiem = new System.Collections.Generic.HashSet<int>();
             foreach (var p in definicje)
                 if (p.Typ == PoleWlasneDok.TYP_DATA
                     && string.Equals(p.Nazwa, PoleWlasneDok.POLE_ZNACZNIKA_WYSYLKI,
                                      System.StringComparison.OrdinalIgnoreCase))
-                    ztymoZnacznikiem.Add(p.TypObiektu);
+                    zZnacznikiem.Add(p.TypObiektu);
 
             var bez = new System.Collections.Generic.List<int>();
             foreach (int typ in wszystkie)
-                if (!ztymoZnacznikiem.Contains(typ)) bez.Add(typ);
+                if (!zZnacznikiem.Contains(typ)) bez.Add(typ);
             return bez;
         }
 

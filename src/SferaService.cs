@@ -53,7 +53,7 @@ namespace zensatia
                         gt.UzytkownikHaslo = sqlPass;
                     }
 
-                    ZenleZa.Dodatki dodatki_1 = (ZenleZa.Dodatki)System.Activator.CreateInstance(
+                    ZenleZa.Dodatki dodatki = (ZenleZa.Dodatki)System.Activator.CreateInstance(
                         System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(
                             new System.Guid("E75FAF1E-827E-4971-A436-7921540C40DE")));
 
@@ -61,7 +61,7 @@ namespace zensatia
                     {
                         // Hasło operatora szyfrowane przez Dodatki.Szyfruj.
                         gt.Operator = operator_;
-                        gt.OperatorHaslo = dodatki_1.Szyfruj(operatorHaslo);
+                        gt.OperatorHaslo = dodatki.Szyfruj(operatorHaslo);
                     }
 
                     Sub = (ZenleZa.Subiekt)gt.Uruchom(winInsertMode, logout);
