@@ -216,14 +216,13 @@ namespace zensatia
                         {
                             if (!string.IsNullOrWhiteSpace(email_copy_to))
                             {
-                                // message2 is the same object, not a copy: clearing To changes
+                                // The copy is message itself, not a new one: clearing To changes
                                 // message, and the copy carries the same subject, body and
                                 // attachments.
-                                MimeMessage message2 = message;
-                                message2.To.Clear();
+                                message.To.Clear();
                                 foreach (string adresKopii in RozdzielAdresy(email_copy_to))
-                                    message2.To.Add(new MailboxAddress(adresKopii, adresKopii));
-                                client.Send(message2);
+                                    message.To.Add(new MailboxAddress(adresKopii, adresKopii));
+                                client.Send(message);
                             }
 
                         }
