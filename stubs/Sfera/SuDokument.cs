@@ -95,10 +95,10 @@ namespace ZenleZa
             {
                 var pole = PoleWlasne(bstrNazwa);
                 object wartosc = value == null || value is DBNull || value.ToString() == "" ? (object)DBNull.Value
-                    : pole.Typ == 1 ? Convert.ToDateTime(value)
-                    : pole.Typ == 2 || pole.Typ == 5 ? Convert.ToInt32(value)
-                    : pole.Typ == 4 ? Convert.ToDecimal(value)
-                    : pole.Typ == 7 ? Convert.ToBoolean(value)
+                    : pole.Typ == zensatia.PoleWlasneDok.TYP_DATA ? Convert.ToDateTime(value)
+                    : pole.Typ == zensatia.PoleWlasneDok.TYP_LICZBA || pole.Typ == zensatia.PoleWlasneDok.TYP_SLOWNIK ? Convert.ToInt32(value)
+                    : pole.Typ == zensatia.PoleWlasneDok.TYP_KWOTA ? Convert.ToDecimal(value)
+                    : pole.Typ == zensatia.PoleWlasneDok.TYP_FLAGA ? Convert.ToBoolean(value)
                     : (object)value.ToString();
                 if (Dane.Wykonaj(Sub.Sql, "UPDATE pw_Dane SET " + pole.Kolumna + " = @p2 WHERE pwd_IdObiektu = @p0 AND pwd_TypObiektu = @p1", W("dok_Id"), pole.TypObiektu, wartosc) == 0)
                     Dane.Wykonaj(Sub.Sql, "INSERT INTO pw_Dane (pwd_Id, pwd_IdObiektu, pwd_TypObiektu, " + pole.Kolumna + ") VALUES ((SELECT IFNULL(MAX(pwd_Id), 0) + 1 FROM pw_Dane), @p0, @p1, @p2)", W("dok_Id"), pole.TypObiektu, wartosc);
