@@ -156,10 +156,10 @@ namespace zensatia
                 {
                     if (!DBNull.Value.Equals(suDok.AdresDostawyId) && suDok.AdresDostawyId > 0)
                     {
-                        int idhadra = PobierzIdhAdresuDostawy(suDok.Identyfikator);
-                        if (idhadra > 0)
+                        int idhAdresuDostawy = PobierzIdhAdresuDostawy(suDok.Identyfikator);
+                        if (idhAdresuDostawy > 0)
                         {
-                            var adres = new AddressDataExt(PobierzAdresDostawy(idhadra));
+                            var adres = new AddressDataExt(PobierzAdresDostawy(idhAdresuDostawy));
                             dokument.AdresDostawy = adres.GetAsPreAdres();
                         }
                     }
