@@ -29,8 +29,7 @@ namespace zensatia
 			Zatrzymano = false;
 			this.dokIds = new List<int>();
 			this.backgroundWorker1.ReportProgress(0, new WiadomoscLoga("=== Rozpoczeto ===", ERodzajInfo.Naglowek));
-			List<int> list;
-			if (((list = this.idDokWybranychRecznie) != null) ? (list.Count > 0) : false)
+			if (this.idDokWybranychRecznie != null && this.idDokWybranychRecznie.Count > 0)
 			{
 				this.dokIds = this.idDokWybranychRecznie;
 			}
@@ -71,7 +70,7 @@ namespace zensatia
 				{
 					su = (SuDokument)sudokumentyManager.Wczytaj(this.dokIds[i]);
 					numerDokumentu = su.NumerPelny;
-					typDok = new ETypDokumentu_HandloMag?(TypyDokumentow.ZnajdzTyp(su.Typ).Typ);
+					typDok = TypyDokumentow.ZnajdzTyp(su.Typ).Typ;
 					DateTime? zapisDataWysylki = null;
 					if (this.uiSettings.PomijajWczesniejWyeksportowane)
 					{
@@ -86,8 +85,7 @@ namespace zensatia
 					}
 					try
 					{
-						DateTime? dateTime = Funkcje.PobierzDate(su[polenazwa]?.ToString());
-						zapisDataWysylki = dateTime;
+						zapisDataWysylki = Funkcje.PobierzDate(su[polenazwa]?.ToString());
 					}
 					catch (Exception)
 					{
@@ -100,13 +98,9 @@ namespace zensatia
 					else if (wyslij || !this.uiSettings.PomijajWczesniejWyeksportowane)
 					{
 						PreDokument predok;
-						ETypDokumentu_HandloMag? typDok2;
-						ETypDokumentu_HandloMag typ;
 						if (this.uiSettings.WysylajTylkoDoKhZeZgoda)
 						{
-							typDok2 = typDok;
-							typ = TypyDokumentow.FS.Typ;
-							if ((typDok2.GetValueOrDefault() == typ) && typDok2 != null && this.CzyZgodnaNaWysylkeEFaktury(su.KontrahentId) == false)
+							if (typDok == TypyDokumentow.FS.Typ && this.CzyZgodnaNaWysylkeEFaktury(su.KontrahentId) == false)
 							{
 								string kontraId = "o ID=" + su.KontrahentId.ToString();
 								try
@@ -124,9 +118,7 @@ namespace zensatia
 						{
 							throw new Exception("Kontrahent nie posiada adresu e-mail");
 						}
-						typDok2 = typDok;
-						typ = ETypDokumentu_HandloMag.FS;
-						if (((typDok2.GetValueOrDefault() == typ) && typDok2 != null && this.uiSettings.WysylajFsExcel) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PA)) && typDok2 != null && this.uiSettings.WysylajPaiExcel) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PAi)) && typDok2 != null && this.uiSettings.WysylajPaiExcel))
+						if ((typDok == ETypDokumentu_HandloMag.FS && this.uiSettings.WysylajFsExcel) || (typDok == ETypDokumentu_HandloMag.PA && this.uiSettings.WysylajPaiExcel) || (typDok == ETypDokumentu_HandloMag.PAi && this.uiSettings.WysylajPaiExcel))
 						{
 							if (this.backgroundWorker1.CancellationPending)
 							{
@@ -136,9 +128,7 @@ namespace zensatia
 							string filen = zap.Zapisz_Dysk_PojedynczyExcel(kres.Excel, su.NumerPelny);
 							this.DodajPlikDoListy(tempFiles, filen);
 						}
-						typDok2 = typDok;
-						typ = ETypDokumentu_HandloMag.FS;
-						if (((typDok2.GetValueOrDefault() == typ) && typDok2 != null && this.uiSettings.WysylajFsXml) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PA)) && typDok2 != null && this.uiSettings.WysylajPaiXml) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PAi)) && typDok2 != null && this.uiSettings.WysylajPaiXml))
+						if ((typDok == ETypDokumentu_HandloMag.FS && this.uiSettings.WysylajFsXml) || (typDok == ETypDokumentu_HandloMag.PA && this.uiSettings.WysylajPaiXml) || (typDok == ETypDokumentu_HandloMag.PAi && this.uiSettings.WysylajPaiXml))
 						{
 							if (this.backgroundWorker1.CancellationPending)
 							{
@@ -147,9 +137,7 @@ namespace zensatia
 							string filenXml = zap.Zapisz_Dysk_PreDocument(predok);
 							this.DodajPlikDoListy(tempFiles, filenXml);
 						}
-						typDok2 = typDok;
-						typ = ETypDokumentu_HandloMag.FS;
-						if (((typDok2.GetValueOrDefault() == typ) && typDok2 != null && this.uiSettings.WysylajFsPdf) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PA)) && typDok2 != null && this.uiSettings.WysylajPaiPdf) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PAi)) && typDok2 != null && this.uiSettings.WysylajPaiPdf))
+						if ((typDok == ETypDokumentu_HandloMag.FS && this.uiSettings.WysylajFsPdf) || (typDok == ETypDokumentu_HandloMag.PA && this.uiSettings.WysylajPaiPdf) || (typDok == ETypDokumentu_HandloMag.PAi && this.uiSettings.WysylajPaiPdf))
 						{
 							if (this.backgroundWorker1.CancellationPending)
 							{
@@ -160,9 +148,7 @@ namespace zensatia
 							try
 							{
 								this.backgroundWorker1?.ReportProgress(0, new WiadomoscLoga("Rozpoczęto zapisywanie pliku PDF na dysku", ERodzajInfo.Sukces));
-								typDok2 = typDok;
-								typ = ETypDokumentu_HandloMag.FS;
-								if (((typDok2.GetValueOrDefault() == typ) && typDok2 != null))
+								if (typDok == ETypDokumentu_HandloMag.FS)
 								{
 									if (this.uiSettings.WysylajFsWzorzec != "Domyślny")
 									{
@@ -183,9 +169,7 @@ namespace zensatia
 								}
 								else
 								{
-									typDok2 = typDok;
-									typ = ETypDokumentu_HandloMag.PAi;
-									if (((typDok2.GetValueOrDefault() == typ) && typDok2 != null) || ((typDok2.GetValueOrDefault() == (typ = ETypDokumentu_HandloMag.PA)) && typDok2 != null))
+									if (typDok == ETypDokumentu_HandloMag.PAi || typDok == ETypDokumentu_HandloMag.PA)
 									{
 										if (this.uiSettings.WysylajPaiWzorzec != "Domyślny")
 										{
