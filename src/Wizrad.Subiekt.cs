@@ -441,7 +441,7 @@ namespace zensatia
 
             try
             {
-                listaWzorcowFs = PobierzWzorce(101);
+                listaWzorcowFs = PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_FS);
                 comboBoxWysylajFsWzorzec.DataSource = null;
                 comboBoxWysylajFsWzorzec.DataSource = listaWzorcowFs;
                 comboBoxWysylajFsWzorzec.DisplayMember = "Nazwa";
@@ -452,7 +452,7 @@ namespace zensatia
             }
             try
             {
-                listaWzorcowPai = PobierzWzorce(104);
+                listaWzorcowPai = PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_PAI);
                 comboBoxWysylajPaiWzorzec.DataSource = null;
                 comboBoxWysylajPaiWzorzec.DataSource = listaWzorcowPai;
                 comboBoxWysylajPaiWzorzec.DisplayMember = "Nazwa";
