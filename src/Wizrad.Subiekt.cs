@@ -345,11 +345,11 @@ namespace zensatia
             try
             {
                 gt.Produkt = ProduktEnum.gtaProduktSubiekt;
-                int x1 = 0;
-                int x2 = 2;
+                int dopasujOperatora = 0;
+                int tryb = 2;
                 if (Settings.Default.autoUruchom)
                 {
-                    sub = (ZenleZa.Subiekt)gt.Uruchom(x1, x2);
+                    sub = (ZenleZa.Subiekt)gt.Uruchom(dopasujOperatora, tryb);
                 }
                 else
                 {
@@ -373,7 +373,7 @@ namespace zensatia
                         gt.OperatorHaslo = InsertSzyfr.Szyfruj(Settings.Default.InsHaslo);
                     }
 
-                    sub = (ZenleZa.Subiekt)gt.Uruchom(x1, x2);
+                    sub = (ZenleZa.Subiekt)gt.Uruchom(dopasujOperatora, tryb);
                 }
 
                 sub.Okno.Widoczne = false;

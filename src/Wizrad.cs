@@ -311,10 +311,10 @@ namespace zensatia
 			try
 			{
 				UI_ZapiszUstawienia();
-				bool flag = true;
+				bool ustawieniaPoprawne = true;
 				if (!uiSettings.WysylajFs && !uiSettings.WysylajPai)
 				{
-					flag = false;
+					ustawieniaPoprawne = false;
 					if (sender != null)
 					{
 						MessageBox.Show("Przejdź do zakładki \"Wybrane dokumenty\" i wybierz przynamniej jeden typ dokumentu, który ma być wysyłany.", "Nie wybrano żadnego typu dokumentu", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -324,7 +324,7 @@ namespace zensatia
 						DodajLog(new WiadomoscLoga("Nie wybrano żadnego typu dokumentu do wysyłki", ERodzajInfo.Blad), zapiszOdRazuPlik: false);
 					}
 				}
-				if (flag)
+				if (ustawieniaPoprawne)
 				{
 					listViewLogi.Items.Clear();
 					subConn = sub.Baza.Polaczenie;
@@ -397,10 +397,10 @@ namespace zensatia
 			try
 			{
 				UI_ZapiszUstawienia();
-				bool flag = true;
+				bool ustawieniaPoprawne = true;
 				if (!uiSettings.WysylajFs && !uiSettings.WysylajPai)
 				{
-					flag = false;
+					ustawieniaPoprawne = false;
 					if (sender != null)
 					{
 						MessageBox.Show("Przejdź do zakładki \"Wybrane dokumenty\" i wybierz przynamniej jeden typ dokumentu, który ma być wysyłany.", "Nie wybrano żadnego typu dokumentu", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -412,7 +412,7 @@ namespace zensatia
 				}
 				if (uiSettings.EksportujMagazyny.Count == 0)
 				{
-					flag = false;
+					ustawieniaPoprawne = false;
 					if (sender != null)
 					{
 						MessageBox.Show("Przejdź do zakładki \"Wybrane dokumenty\" i wybierz magazyn, z którego mają być wysyłane dokumenty.", "Nie wybrano magazynu", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -422,7 +422,7 @@ namespace zensatia
 						DodajLog(new WiadomoscLoga("Nie wybrano żadnego magazynu z którego mają być wysyłane dokumenty", ERodzajInfo.Blad), zapiszOdRazuPlik: true);
 					}
 				}
-				if (flag)
+				if (ustawieniaPoprawne)
 				{
 					listViewLogi.Items.Clear();
 					subConn = sub.Baza.Polaczenie;
