@@ -32,7 +32,7 @@ namespace zensatia
                 SprawdzFolderLogow();
                 // Rows are copied to strings on the calling thread, before the background write,
                 // so the ListView is not read from another thread.
-                string[] lines = items.OfType<ListViewItem>().Select(x => { return x.Text.ToString(); }).ToArray();
+                string[] lines = items.OfType<ListViewItem>().Select(x => x.Text).ToArray();
                 await Task.Run(() =>
                 {
                     // The name is the base name, then the local time as yyyyMMdd_HHmmss, then
