@@ -1,7 +1,0 @@
-namespace zensatia.Serwis
-{
-    public interface ILog
-    {
-        void Loguj(string wiadomosc, ERodzajInfo rodzaj = ERodzajInfo.Zwykly);
-    }
-}
