@@ -246,7 +246,7 @@ namespace zensatia
                             idDokWybranychRecznie = new List<int>();
                             foreach (int doc in idDokWybrane)
                             {
-                                idDokWybranychRecznie.Add(Convert.ToInt32(doc));
+                                idDokWybranychRecznie.Add(doc);
                             }
 
                             try
@@ -558,7 +558,7 @@ namespace zensatia
                     }
 
                     backgroundWorker1.ReportProgress(
-                        decimal.ToInt32((decimal)i / (decimal)dokIds.Count * new decimal(100)),
+                        decimal.ToInt32((decimal)i / dokIds.Count * 100),
                         TekstPostepu(i, dokIds.Count, _startPrzebiegu));
 
                     List<string> files = new List<string>();
@@ -784,7 +784,7 @@ namespace zensatia
                     }
                     finally
                     {
-                        decimal ilosc = (decimal)(i + 1) / (decimal)dokIds.Count;
+                        decimal ilosc = (decimal)(i + 1) / dokIds.Count;
                         backgroundWorker1.ReportProgress(decimal.ToInt32(ilosc * 100));
 
                         try { result?.Excel?.Dispose(); } catch (Exception) { }         //wymagane by usunąć plik z dysku
@@ -810,7 +810,7 @@ namespace zensatia
 
                     if (uiSettings.AntySpamPauzaCoZadanyCzas & mail1 && wyslanychOdPrzerwy >= uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu)
                     {
-                        backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Przerwa po osiągnięciu {uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu.ToString()}", ERodzajInfo.Ostrzezenie));
+                        backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Przerwa po osiągnięciu {uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu}", ERodzajInfo.Ostrzezenie));
                         Thread.Sleep(uiSettings.AntySpamPauzaCoZadanyCzas_CzasPrzerwy * 1000);
                         wyslanychOdPrzerwy = 0;
                     }

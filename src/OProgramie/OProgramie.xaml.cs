@@ -98,7 +98,7 @@ namespace zensatia.OProgramie
             new ZgloszenieWindow(ERodzajZgloszenia.Blad,
                                  UstawieniaGlobalne.Nip,
                                  UstawieniaGlobalne.Pobierz_DaneDodatku())
-            { Owner = (Window)UstawieniaGlobalne.MainWindowRef }
+            { Owner = UstawieniaGlobalne.MainWindowRef }
             .ShowDialog();
             e.Handled = true;
         }
@@ -108,7 +108,7 @@ namespace zensatia.OProgramie
             new ZgloszenieWindow(ERodzajZgloszenia.Sugestia,
                                  UstawieniaGlobalne.Nip,
                                  UstawieniaGlobalne.Pobierz_DaneDodatku())
-            { Owner = (Window)UstawieniaGlobalne.MainWindowRef }
+            { Owner = UstawieniaGlobalne.MainWindowRef }
             .ShowDialog();
             e.Handled = true;
         }

@@ -81,7 +81,7 @@ namespace zensatia.Ustawienia
                 if (!string.IsNullOrWhiteSpace(textBoxMailOdbiorca.Text))
                 {
                     // Te same wymogi co przy zapisie.
-                    if ((FunkcjeUI.PokazBrakiUstawien(SprawdzUstawienia())))
+                    if (FunkcjeUI.PokazBrakiUstawien(SprawdzUstawienia()))
                         return;
 
                     ZapiszUstawieniaDoModelu();
@@ -132,7 +132,7 @@ namespace zensatia.Ustawienia
 
             // Najpierw wypisz wszystko, co jest niepoprawne — zapis zastępuje ustawienia
             // wartościami z pól.
-            if ((FunkcjeUI.PokazBrakiUstawien(SprawdzUstawienia())))
+            if (FunkcjeUI.PokazBrakiUstawien(SprawdzUstawienia()))
                 return;
 
             try

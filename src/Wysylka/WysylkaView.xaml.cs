@@ -323,7 +323,7 @@ namespace zensatia.Wysylka
                         ZapytaniaSqlService.PobierzMagazyny(false);
 
                         WyborMagazynuWindow okno = new WyborMagazynuWindow(ZapytaniaSqlService.Magazyny);
-                        okno.Owner = UstawieniaGlobalne.MainWindowRef as Window;
+                        okno.Owner = UstawieniaGlobalne.MainWindowRef;
                         bool? wybranoMagazyn = okno.ShowDialog();
 
                         if (wybranoMagazyn == true)
