@@ -544,7 +544,7 @@ namespace zensatia
             {
                 Zapisywacz zapisywacz = new Zapisywacz(backgroundWorker1, uiSettings);
                 Konwerter konwerter = new Konwerter(demo, backgroundWorker1, uiSettings, SferaService.SubConn, SferaService.KontrahenciManager, SferaService.SuDokumentyManager, SferaService.TowaryManager, ZapytaniaSqlService.getDanePodmiotu());
-                string pole = "A_DataWysylki";
+                string pole = PoleWlasneDok.POLE_ZNACZNIKA_WYSYLKI;
                 int wyslanychOdPrzerwy = 0;
                 HashSet<int> ostrzezoneTypy = new HashSet<int>();
                 bledyMailaPodRzad = 0;

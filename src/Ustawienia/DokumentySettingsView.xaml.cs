@@ -108,7 +108,7 @@ namespace zensatia.Ustawienia
 
             try
             {
-                _listaWzorcowFs = ZapytaniaSqlService.PobierzWzorce(101);
+                _listaWzorcowFs = ZapytaniaSqlService.PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_FS);
                 comboBoxWysylajFsWzorzec.ItemsSource = null;
                 comboBoxWysylajFsWzorzec.ItemsSource = _listaWzorcowFs;
             }
@@ -119,7 +119,7 @@ namespace zensatia.Ustawienia
 
             try
             {
-                _listaWzorcowPai = ZapytaniaSqlService.PobierzWzorce(104);
+                _listaWzorcowPai = ZapytaniaSqlService.PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_PAI);
                 comboBoxWysylajPaiWzorzec.ItemsSource = null;
                 comboBoxWysylajPaiWzorzec.ItemsSource = _listaWzorcowPai;
             }
@@ -131,7 +131,7 @@ namespace zensatia.Ustawienia
 
             try
             {
-                _listaWzorcowKfs = ZapytaniaSqlService.PobierzWzorce(107);
+                _listaWzorcowKfs = ZapytaniaSqlService.PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_KFS);
                 comboBoxWysylajKfsWzorzec.ItemsSource = null;
                 comboBoxWysylajKfsWzorzec.ItemsSource = _listaWzorcowKfs;
             }
@@ -142,7 +142,7 @@ namespace zensatia.Ustawienia
 
             try
             {
-                _listaWzorcowZw = ZapytaniaSqlService.PobierzWzorce(105);
+                _listaWzorcowZw = ZapytaniaSqlService.PobierzWzorce(ZapytaniaSqlService.WZORZEC_TYP_ZW);
                 comboBoxWysylajZwWzorzec.ItemsSource = null;
                 comboBoxWysylajZwWzorzec.ItemsSource = _listaWzorcowZw;
             }
