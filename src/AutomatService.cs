@@ -55,14 +55,13 @@ namespace zensatia
 
             SekundUplynelo++;
 
-            int a = PoIluMinut;
-            if (SekundUplynelo >= (a * 60))
+            if (SekundUplynelo >= (PoIluMinut * 60))
             {
                 EksportService.Uruchom(true, null);
                 SekundUplynelo = 0;
             }
 
-            TimeSpan ts = TimeSpan.FromSeconds(60 * a - SekundUplynelo);
+            TimeSpan ts = TimeSpan.FromSeconds(60 * PoIluMinut - SekundUplynelo);
             string text = string.Format("{0:D2}g:{1:D2}m:{2:D2}s",
                 ts.Hours, ts.Minutes, ts.Seconds);
 
