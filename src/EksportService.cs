@@ -387,12 +387,12 @@ namespace zensatia
                 }
 
                 //włączony typ FS/PAi bez żadnego formatu pliku nie zostanie wysłany
-                bool fsBezPdf = uiSettings.WysylajFs && !uiSettings.WysylajFsPdf && !uiSettings.WysylajFsXml && !uiSettings.WysylajFsExcel;
-                bool pailBezPdf = uiSettings.WysylajPai && !uiSettings.WysylajPaiPdf && !uiSettings.WysylajPaiXml && !uiSettings.WysylajPaiExcel;
-                bool fsWyslij = uiSettings.WysylajFs && !fsBezPdf;
-                bool pailWyslij = uiSettings.WysylajPai && !pailBezPdf;
+                bool fsBezFormatu = uiSettings.WysylajFs && !uiSettings.WysylajFsPdf && !uiSettings.WysylajFsXml && !uiSettings.WysylajFsExcel;
+                bool paiBezFormatu = uiSettings.WysylajPai && !uiSettings.WysylajPaiPdf && !uiSettings.WysylajPaiXml && !uiSettings.WysylajPaiExcel;
+                bool fsWyslij = uiSettings.WysylajFs && !fsBezFormatu;
+                bool paiWyslij = uiSettings.WysylajPai && !paiBezFormatu;
 
-                if (!fsWyslij && !pailWyslij && !uiSettings.WysylajKfs && !uiSettings.WysylajZw)
+                if (!fsWyslij && !paiWyslij && !uiSettings.WysylajKfs && !uiSettings.WysylajZw)
                 {
                     mozliwe = false;
                     string tres = "Żaden włączony typ dokumentu nie ma wybranego formatu pliku (PDF, XML ani Excel) — nie ma czego wysłać. Zaznacz przynajmniej jeden format w zakładce \"Wybrane dokumenty\".";
@@ -403,7 +403,7 @@ namespace zensatia
                 }
                 else
                 {
-                    if (fsBezPdf)
+                    if (fsBezFormatu)
                     {
                         string tres = "Dla faktur sprzedaży (FS) nie wybrano żadnego formatu pliku (PDF/XML/Excel) — faktury FS nie zostaną wysłane.";
                         if (!trybCichy)
@@ -411,7 +411,7 @@ namespace zensatia
                         else
                             DodajLog(new WiadomoscLoga(tres, ERodzajInfo.Ostrzezenie), true);
                     }
-                    if (pailBezPdf)
+                    if (paiBezFormatu)
                     {
                         string tres = "Dla paragonów imiennych (PAi) nie wybrano żadnego formatu pliku (PDF/XML/Excel) — paragony nie zostaną wysłane.";
                         if (!trybCichy)
@@ -569,8 +569,8 @@ namespace zensatia
 
                     _numerBiezacegoDok = numerDokumentu;
                     Interlocked.Exchange(ref _startBiezacegoDokTicks, DateTime.Now.Ticks);
-                    bool mail1 = false;
-                    bool pliki1 = false;
+                    bool wyslanoMail = false;
+                    bool bladPdf = false;
 
                     try
                     {
@@ -735,16 +735,16 @@ namespace zensatia
                                 }
                                 catch (Exception exception)
                                 {
-                                    pliki1 = true;
+                                    bladPdf = true;
                                     backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Błąd podczas zapisywania pliku [{nazwaPliku}] na dysku: {BledySfery.Opisz(exception)}", ERodzajInfo.Blad));
                                 }
                             }
 
                             //bez PDFa dokument nie jest wysyłany i pójdzie w następnym przebiegu
-                            if (pliki1)
+                            if (bladPdf)
                                 throw new Exception($"Nie wysłano {numerDokumentu} — nie udało się wygenerować pliku PDF (szczegóły powyżej).");
 
-                            mail1 = WyslijPliki_1Dok(dok, files);
+                            wyslanoMail = WyslijPliki_1Dok(dok, files);
                             //wielokrotne timeouty pod rząd (serwer poczty nie odpowiada) przerywają przebieg
                             if (bledyMailaPodRzad >= LIMIT_BLEDOW_MAILA_POD_RZAD)
                             {
@@ -756,7 +756,7 @@ namespace zensatia
 
                             try
                             {
-                                if (CzyMaPlusa & mail1)
+                                if (CzyMaPlusa & wyslanoMail)
                                 {
                                     SferaService.UstawPoleWlasne(sd, pole, DateTime.Now.ToString());
                                 }
@@ -797,18 +797,18 @@ namespace zensatia
                         Interlocked.Exchange(ref _startBiezacegoDokTicks, 0);
                     }
 
-                    if (mail1)
+                    if (wyslanoMail)
                     {
                         wyslanychOdPrzerwy++;
                     }
 
                     //antyspam: losowa przerwa po każdym wysłanym mailu
-                    if (uiSettings.AntySpamPauzaCo1Mail & mail1)
+                    if (uiSettings.AntySpamPauzaCo1Mail & wyslanoMail)
                     {
                         Thread.Sleep(rdm.Next(uiSettings.AntySpamPauzaCo1Mail_Od, uiSettings.AntySpamPauzaCo1Mail_Do + 1) * 1000);
                     }
 
-                    if (uiSettings.AntySpamPauzaCoZadanyCzas & mail1 && wyslanychOdPrzerwy >= uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu)
+                    if (uiSettings.AntySpamPauzaCoZadanyCzas & wyslanoMail && wyslanychOdPrzerwy >= uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu)
                     {
                         backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Przerwa po osiągnięciu {uiSettings.AntySpamPauzaCoZadanyCzas_PoWyslaniu}", ERodzajInfo.Ostrzezenie));
                         Thread.Sleep(uiSettings.AntySpamPauzaCoZadanyCzas_CzasPrzerwy * 1000);
@@ -823,11 +823,11 @@ namespace zensatia
         /// </summary>
         internal static string TekstPostepu(int wykonane, int razem, DateTime start)
         {
-            string koniecznościbrak = $"Dokument {wykonane + 1} z {razem}";
+            string tekst = $"Dokument {wykonane + 1} z {razem}";
             if (wykonane <= 0)
-                return koniecznościbrak;
-            double sekOnDok = (DateTime.Now - start).TotalSeconds / wykonane;
-            return $"{koniecznościbrak} — pozostało ok. {FormatujCzas(TimeSpan.FromSeconds(sekOnDok * (razem - wykonane)))}";
+                return tekst;
+            double sekNaDok = (DateTime.Now - start).TotalSeconds / wykonane;
+            return $"{tekst} — pozostało ok. {FormatujCzas(TimeSpan.FromSeconds(sekNaDok * (razem - wykonane)))}";
         }
 
         /// <summary>
