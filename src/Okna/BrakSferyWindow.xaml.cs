@@ -34,8 +34,8 @@ namespace zensatia.Okna
             // Trace: "Error\nLicence expired  " is trimmed to "Error\nLicence expired", the last
             // '\n' is at index 5, and the text becomes "Licence expired". Input with no newline is
             // kept whole.
-            int ogonIPo = tekst.LastIndexOf('\n');
-            if (ogonIPo >= 0) tekst = tekst.Substring(ogonIPo + 1).Trim();
+            int ostatniNowyWiersz = tekst.LastIndexOf('\n');
+            if (ostatniNowyWiersz >= 0) tekst = tekst.Substring(ostatniNowyWiersz + 1).Trim();
             if (tekst.Length == 0) return;
             textBlockPowod.Text = "Subiekt GT: " + tekst;
         }

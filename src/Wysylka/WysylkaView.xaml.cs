@@ -302,16 +302,16 @@ namespace zensatia.Wysylka
                     filtrAktywnyProfil = new DokumentySettings();
                 }
 
-                bool odpowiedziNaPytanie = true;
+                bool mozliwe = true;
 
                 if (!filtrAktywnyProfil.WysylajFs && !filtrAktywnyProfil.WysylajPai && !filtrAktywnyProfil.WysylajKfs && !filtrAktywnyProfil.WysylajZw)
                 {
-                    odpowiedziNaPytanie = false;
+                    mozliwe = false;
                     
                     MessageBox.Show("Przejdź do zakładki \"Wybrane dokumenty\" i wybierz przynamniej jeden typ dokumentu, który ma być wysyłany.", "Nie wybrano żadnego typu dokumentu", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
 
-                if (odpowiedziNaPytanie)
+                if (mozliwe)
                 {
                     Logi.Clear();
 
