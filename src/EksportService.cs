@@ -763,13 +763,13 @@ namespace zensatia
                             }
                             catch (Exception ex)
                             {
-                                string szczegol2 = BledySfery.Opisz(ex);
-                                if (szczegol2.Contains("W wyniku wywołania składnika modelu COM został zwrócony błąd HRESULT E_FAIL"))
+                                string szczegol = BledySfery.Opisz(ex);
+                                if (szczegol.Contains("W wyniku wywołania składnika modelu COM został zwrócony błąd HRESULT E_FAIL"))
                                 {
-                                    szczegol2 = $"Ten typ dokumentów nie posiada w Subiekcie pola własnego o nazwie {pole}, dlatego nie można zapisać informacji o wysyłce.";
+                                    szczegol = $"Ten typ dokumentów nie posiada w Subiekcie pola własnego o nazwie {pole}, dlatego nie można zapisać informacji o wysyłce.";
                                 }
                                 ERodzajInfo levelUwaga = uiSettings.PomijajWczesniejWyeksportowane ? ERodzajInfo.Blad : ERodzajInfo.Ostrzezenie;
-                                backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Nie udało się zapisać daty ostatniej wysyłki dokumentu {numerDokumentu}: {szczegol2}" +
+                                backgroundWorker1.ReportProgress(0, new WiadomoscLoga($"Nie udało się zapisać daty ostatniej wysyłki dokumentu {numerDokumentu}: {szczegol}" +
                                     (uiSettings.PomijajWczesniejWyeksportowane ? " Wiadomość została wysłana, ale przy następnym uruchomieniu dokument pójdzie DRUGI RAZ, jeśli pole nie zostanie dodane." : " Wiadomość została wysłana."), levelUwaga));
                             }
                         }
