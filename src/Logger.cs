@@ -37,7 +37,7 @@ namespace zensatia
                 {
                     // The name is the base name, then the local time as yyyyMMdd_HHmmss, then
                     // .txt, so two saves in the same second write to one file.
-                    File.WriteAllLines(Path + "\\" + nazwaPliku + PobierzPrzedrostekNazwyPliku(), lines);
+                    File.WriteAllLines(Path + "\\" + nazwaPliku + PobierzPrzyrostekNazwyPliku(), lines);
                 });
             }
             catch (Exception)
@@ -54,7 +54,7 @@ namespace zensatia
             }
         }
 
-        private static string PobierzPrzedrostekNazwyPliku()
+        private static string PobierzPrzyrostekNazwyPliku()
         {
             DateTime time = DateTime.Now;
             return time.Year.ToString() +

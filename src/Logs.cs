@@ -23,7 +23,7 @@ namespace zensatia
                 SprawdzFolderLogow();
 
                 var a = linie.ToArray();
-                await Task.Run(() => File.WriteAllLines(Path + @"\" + nazwaPliku + PobierzPrzedrostekNazwyPliku(), a));
+                await Task.Run(() => File.WriteAllLines(Path + @"\" + nazwaPliku + PobierzPrzyrostekNazwyPliku(), a));
             }
             catch (Exception)
             {
@@ -35,7 +35,7 @@ namespace zensatia
                 Directory.CreateDirectory(Path);
         }
 
-        private static string PobierzPrzedrostekNazwyPliku()
+        private static string PobierzPrzyrostekNazwyPliku()
         {
             var a = DateTime.Now;
             return a.Year.ToString() + a.ToString("MM") + a.ToString("dd") + "_" + a.ToString("HH") + a.ToString("mm") + a.ToString("ss") + "_" + System.Threading.Interlocked.Increment(ref numerZapisu) + ".txt";
